@@ -1,0 +1,23 @@
+namespace App.Models
+{
+    /// <summary>
+    /// Values are implicit from 0. None is the default and ResetProgress is 13.
+    /// </summary>
+    public enum BottomMenuButton
+    {
+        None,
+        Back,
+        Start,
+        Load,
+        NewGame,
+        Continue,
+        BuyPack,
+        BuyPackNA,
+        Restart,
+        ReplayTutorial,
+        Options,
+        SelectOtherDest,
+        RestorePurchases,
+        ResetProgress
+    }
+}
