@@ -1,6 +1,5 @@
 using UnityEngine;
 using R4;
-using R4.Control;
 
 /// <summary>
 /// Keeps this transform lagging RotationInitiator: it follows only once the initiator turns past

@@ -16,18 +16,6 @@ public class GrelkaController : MonoBehaviour
 		Init();
 	}
 	
-	/// <summary>
-	/// Road nodes show the revealed colour on enable without any aiming.
-	/// </summary>
-	public void OnEnable()
-	{
-		RacingNode node	= gameObject.GetComponent<RacingNode>();
-		if(node.Type == NetworkTypeId.Road)
-		{
-			OnActivationCompleted(null);		
-		}
-	}
-	
 	public void Init()
 	{
 		AimTarget aimTarget = GetComponent<AimTarget>();

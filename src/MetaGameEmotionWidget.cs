@@ -2,6 +2,7 @@ using App.Data;
 using App.Views;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 //Тут можно отобразить эмоцию или обычную, или хард
 public class MetaGameEmotionWidget : BasicView

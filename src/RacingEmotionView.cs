@@ -3,6 +3,7 @@ using App.Views;
 using Unity.Components.Events;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 public class RacingEmotionView : BasicView
 {

@@ -5,6 +5,7 @@ using Unity.Components.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 public class MetaPreviewEmotionIcon : AimHover
 {

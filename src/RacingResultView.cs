@@ -2,6 +2,7 @@ using App.Data;
 using App.Views;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 public class RacingResultView : BasicView
 {

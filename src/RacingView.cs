@@ -4,6 +4,7 @@ using App.Data;
 using App.Views;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 /// <summary>
 /// Racing HUD: progress bar with critical mark, two emotion panels and dropper counter; slides off

@@ -1,5 +1,3 @@
-using Unity.Components.Sound;
-using Unity.Components.Sound.Cues;
 
 public class SoundConfig
 {

@@ -393,7 +393,7 @@ public class TrackGenerator : MonoBehaviour
                 float adt = 1.0f / AngleTesselation;
                 for (int angSegIt = 1; angSegIt <= AngleTesselation; angSegIt++)
                 {
-                    CurveType type = (angSegIt < AngleTesselation) ? CurveType.Curved : CurveType.Straight;
+                    CurveType type = (angSegIt < AngleTesselation) ? CurveType.Turn : CurveType.Straight;
                     var q0 = Quaternion.Slerp(rotation2, rotationOffset, adt * angSegIt);
                     tr = q0 * pt;
                     ts = q0 * pn;

@@ -3,11 +3,9 @@ namespace R4
     using App;
     using App.Controllers;
     using App.Data;
-    using SampleLibrary;
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Unity.Components.Audio;
     using Unity.Components.Events;
     using Unity.Components.Scene;
     using UnityEngine;

@@ -4,7 +4,7 @@ namespace App.Controllers
 {
 	public class AimController : ActiveComponent
 	{
-		[SceneBind(init: true)]
+		[SceneBind(true)]
 		AimView _view;
 
 		[SceneBind]

@@ -1,5 +1,3 @@
-using App.Controllers.MainMenu;
-using App.RequestBuilder;
 using Unity.Components.Scene;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.IO;
 using App.Models;
 using Unity.Tools;
-using Unity.Custom.VR;
 using UnityEngine.VR;
 
 using Unity.Components;

@@ -228,7 +228,7 @@ namespace App.Controllers
 
 		public static FinalType GetEstimatedFinal ()
 		{
-			return IsGoodFinal () ? FinalType.Happy : FinalType.Sad;
+			return IsGoodFinal () ? FinalType.Good : FinalType.Bad;
 		}
 		
 		/// <summary>
@@ -266,8 +266,8 @@ namespace App.Controllers
 				bool good = IsGoodFinal ();
 				
 				// happy or sad
-				finalType = good ? FinalType.Happy : FinalType.Sad;
-				finalDestStatus = good ? DestinyStatus.HappyDone : DestinyStatus.SadDone;
+				finalType = good ? FinalType.Good : FinalType.Bad;
+				finalDestStatus = good ? DestinyStatus.GoodDone : DestinyStatus.BadDone;
 			}
 
 			_model.Final = finalType;

@@ -1,7 +1,7 @@
 namespace App.Models
 {
     /// <summary>
-    /// Values are implicit from 0. None is the default and ResetProgress is 13.
+    /// Values are implicit from 0. None is the default, ResetProgress is 13 and EndTutorial 14.
     /// </summary>
     public enum BottomMenuButton
     {
@@ -18,6 +18,7 @@ namespace App.Models
         Options,
         SelectOtherDest,
         RestorePurchases,
-        ResetProgress
+        ResetProgress,
+        EndTutorial
     }
 }

@@ -1,5 +1,4 @@
 using App.Data;
-using Unity.Components.ResourceManaging;
 using Unity.Components.Scene;
 using UnityEngine;
 

@@ -44,9 +44,9 @@ namespace App.Views
 
             Log.Debug("launch number {0}", ActiveComponent._model.PersistentModel.LaunchNumber.ToString());
             
-            // On a first session both side slots offer the tutorial instead of fate and results.
-            var b1 = isFirstSession ? BottomMenuButton.Tutorial : BottomMenuButton.Destiny;
-            var b2 = isFirstSession ? BottomMenuButton.Tutorial : BottomMenuButton.Results;
+            // On a first session both side slots offer the tutorial; later the right one opens the options.
+            var b1 = BottomMenuButton.ReplayTutorial;
+            var b2 = isFirstSession ? BottomMenuButton.ReplayTutorial : BottomMenuButton.Options;
             
             // Five slot order; None leaves a slot empty.
             _menu.Rebind3DUI(

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 using App.Data;
 
 namespace App.Views

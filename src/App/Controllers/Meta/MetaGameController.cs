@@ -2,13 +2,11 @@ using App.Data;
 using App.Models;
 using App.Views;
 using App.Views.Meta;
-using RSG;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using Event = App.Models.Event;
 
 namespace App.Controllers.Meta
 {

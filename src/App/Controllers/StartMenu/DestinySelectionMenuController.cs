@@ -5,6 +5,7 @@ using App.Data;
 using App.Models;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 
 namespace App.Controllers.StartMenu

@@ -1,6 +1,7 @@
 using System.Linq.Expressions;
 using App.Views;
 using App.Views.Meta;
+using App.Models;
 using UnityEngine;
 
 namespace App.Views.Meta

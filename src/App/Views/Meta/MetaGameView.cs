@@ -7,6 +7,7 @@ using Unity.Components.Scene;
 using Unity.Components.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 namespace App.Views.Meta
 {
@@ -85,7 +86,8 @@ namespace App.Views.Meta
 			// last ToXxxBtns call.
 			if (type == BottomMenuButton.Start
 			    || type == BottomMenuButton.Continue
-			    || type == BottomMenuButton.Restart) {
+			    || type == BottomMenuButton.Restart
+			    || type == BottomMenuButton.EndTutorial) {
 				this.Ready.Invoke ();
 			} else if (type == BottomMenuButton.SelectOtherDest) {
 				this.Back.Invoke ();
@@ -110,11 +112,11 @@ namespace App.Views.Meta
 
 		private void ToMetaEventBtns (bool t = false)
 		{
-			// On the very first tutorial launch the Restart slot is left empty, so only Start can
-			// be chosen.
+			// On the very first tutorial launch the SelectOtherDest slot is left empty, so only Start
+			// can be chosen.
 			var firstBtn = Controllers.Logic.IsTutorial ()
 			              && Controllers.Logic.IsFirstLaunchEver ()
-				? BottomMenuButton.None : BottomMenuButton.Restart;
+				? BottomMenuButton.None : BottomMenuButton.SelectOtherDest;
 			_menu.Rebind3DUI (firstBtn,
 				BottomMenuButton.None,
 				BottomMenuButton.Start);

@@ -1,0 +1,147 @@
+// The host: plays the engine's part for the game. It starts the engine stand-in on the scene "loading",
+// runs frames and takes typed commands from standard input, one a line (see README.md).
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using App.Models;
+using App.Views;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityStub;
+
+namespace Host
+{
+	public static class HostMain
+	{
+		static Transform _lookAt;
+
+		public static int Main(string[] args)
+		{
+			var scene = "loading";
+			for (int i = 0; i + 1 < args.Length; i += 2)
+			{
+				if (args[i] == "--data") Engine.DataPath = System.IO.Path.GetFullPath(args[i + 1]);
+				else if (args[i] == "--scene") scene = args[i + 1];
+				else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[i + 1]));
+			}
+			Start(scene);
+			string line;
+			while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				Console.WriteLine("> " + line);
+				try
+				{
+					Console.Write(Execute(line));
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("! " + e.Message);
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Runs one command line; returns what `show` and `targets` print.
+		/// </summary>
+		public static string Execute(string line)
+		{
+			var cmd = line.Split(' ')[0];
+			var arg = line.Substring(cmd.Length).Trim();
+			switch (cmd)
+			{
+				case "look":
+					var go = GameObject.Find(arg);
+					if (go == null) throw new ArgumentException("no active object " + arg);
+					_lookAt = go.transform;
+					Step(1);
+					break;
+				case "wait": Step(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+				case "key": InputState.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Step(0); break;
+				case "tap": GvrViewer.Instance.Tap(); InputState.MouseDown(0); Step(0); break;
+				case "press": Gui.Press(arg); Step(0); break;
+				case "hand": Hand(arg); Step(0); break;
+				case "show": return Show();
+				case "targets": return Targets();
+				case "scene": Start(arg); break;
+				case "quit": Application.Quit(); break;
+				default: throw new ArgumentException("unknown command " + cmd);
+			}
+			return "";
+		}
+
+		/// <summary>
+		/// Starts the engine on that scene and runs its first frame.
+		/// </summary>
+		public static void Start(string scene)
+		{
+			_lookAt = null;
+			Engine.Start(scene);
+			Step(0);
+		}
+
+		// Runs frames for that many seconds (at least one), keeping the head turned to the looked-at object.
+		static void Step(float seconds)
+		{
+			float end = Time.realtimeSinceStartup + seconds;
+			do
+			{
+				var head = Camera.main;
+				if (_lookAt != null && head != null)
+					head.transform.rotation = Quaternion.LookRotation(_lookAt.position - head.transform.position);
+				Engine.Frame();
+			}
+			while (Time.realtimeSinceStartup < end && !Engine.QuitRequested);
+		}
+
+		static void Hand(string arg)
+		{
+			var a = arg.Split(' ');
+			switch (a[0])
+			{
+				case "connect": GvrController.State = GvrConnectionState.Connected; break;
+				case "disconnect": GvrController.State = GvrConnectionState.Disconnected; break;
+				case "turn": GvrController.Orientation = Quaternion.Euler(float.Parse(a[1]), float.Parse(a[2]), 0); break;
+				case "touch": GvrController.IsTouching = a[1] == "on"; break;
+				case "click": GvrController.Click(); break;
+				case "app": GvrController.App(); break;
+			}
+		}
+
+		static object Static(string name)
+		{
+			return typeof(ActiveComponent).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
+		static string Show()
+		{
+			var o = new StringBuilder();
+			var model = Static("_model") as Model;
+			o.AppendLine("scene: " + SceneManager.GetActiveScene().name + (model != null ? ", state: " + model.State : "")
+				+ (Time.timeScale == 0 ? ", paused" : ""));
+			foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
+				o.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " | "));
+			var type = typeof(BottomMenuButtonView).GetField("_type", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (var b in UnityEngine.Object.FindObjectsOfType<BottomMenuButtonView>().OrderBy(b => b.name))
+			{
+				var btn = (BottomMenuButton)type.GetValue(b);
+				if (btn != BottomMenuButton.None)
+					o.AppendLine("  menu " + b.name + ": " + View.GetButtonText(btn) + " (" + btn + ")");
+			}
+			foreach (var l in Gui.LastLabels)
+				o.AppendLine("  gui " + l);
+			return o.ToString();
+		}
+
+		static string Targets()
+		{
+			var o = new StringBuilder();
+			foreach (var t in UnityEngine.Object.FindObjectsOfType<AimTarget>().Where(t => t.enabled).OrderBy(t => t.name))
+				o.AppendLine("  target " + t.name + " " + t.transform.position + " dwell " + t.ActivationDuration + "s");
+			return o.ToString();
+		}
+	}
+}

@@ -1,0 +1,88 @@
+// Stand-in for the Unity engine's Animator and AnimationClip: no curves; the clip's timeline runs and fires its animation events.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+        public string stringParameter { get; set; }
+    }
+
+    public class AnimationClip : Object
+    {
+        List<AnimationEvent> _events = new List<AnimationEvent>();
+
+        public AnimationEvent[] events
+        {
+            get { return _events.ToArray(); }
+            set { _events = new List<AnimationEvent>(value); }
+        }
+
+        // No curves here: the clip lasts until its last event.
+        public float length
+        {
+            get
+            {
+                float l = 0f;
+                foreach (AnimationEvent e in _events) l = Mathf.Max(l, e.time);
+                return l;
+            }
+        }
+
+        public void AddEvent(AnimationEvent evt) { _events.Add(evt); }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public float normalizedTime { get; internal set; }
+        public float length { get; internal set; }
+    }
+
+    public class Animator : Behaviour
+    {
+        // Stand-in extra: the clip played from enable (the controller's timeline).
+        public AnimationClip Clip;
+        public float speed = 1f;
+
+        string _state;
+        float _stateTime;
+        float _clipTime;
+        int _fired;
+
+        public void Play(string stateName) { Play(stateName, -1); }
+        public void Play(string stateName, int layer)
+        {
+            _state = stateName;
+            _stateTime = 0f;
+        }
+
+        // States have no motion here; an empty state lasts 1 s, as in Unity.
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { normalizedTime = _stateTime, length = 1f };
+        }
+
+        void OnEnable()
+        {
+            _clipTime = 0f;
+            _fired = 0;
+        }
+
+        void Update()
+        {
+            float dt = Time.deltaTime * speed;
+            _stateTime += dt;
+            if (Clip == null) return;
+            _clipTime += dt;
+            List<AnimationEvent> due = new List<AnimationEvent>(Clip.events);
+            due.Sort((a, b) => a.time.CompareTo(b.time));
+            while (_fired < due.Count && due[_fired].time <= _clipTime && isActiveAndEnabled)
+            {
+                AnimationEvent e = due[_fired++];
+                gameObject.SendMessage(e.functionName, e.stringParameter);
+            }
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using App.Data;
+using App.Models;
+using Host;
+using UnityEngine;
+using UnityStub;
+using Xunit;
+
+// The engine stand-in is one world per process, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Drives the game as the host does: a fresh data folder, the start scene, then typed commands.
+/// </summary>
+public static class Play
+{
+	public static readonly List<string> Logs = new List<string>();
+
+	static Play()
+	{
+		Application.logMessageReceived += (message, stack, type) => Logs.Add(type + " " + message);
+	}
+
+	public static string NewDataFolder()
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "r4-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	/// <summary>
+	/// Starts the scene in the given data folder (a new one when null) and runs a second of frames.
+	/// </summary>
+	public static void Boot(string scene = "loading", string dataFolder = null)
+	{
+		Engine.DataPath = dataFolder ?? NewDataFolder();
+		UnityEngine.Random.InitState(1);
+		Logs.Clear();
+		HostMain.Start(scene);
+		Do("wait 1");
+	}
+
+	public static string Do(params string[] lines)
+	{
+		var output = "";
+		foreach (var line in lines)
+			output += HostMain.Execute(line);
+		return output;
+	}
+
+	static T Static<T>(string name)
+	{
+		return (T)typeof(ActiveComponent).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	}
+
+	public static Model Model { get { return Static<Model>("_model"); } }
+	public static ViewModel ViewModel { get { return Static<ViewModel>("_viewModel"); } }
+	public static StaticData Data { get { return Static<StaticData>("_staticData"); } }
+
+	/// <summary>
+	/// Runs frames until the condition holds, failing after the given game seconds.
+	/// </summary>
+	public static void Until(Func<bool> condition, float seconds = 60)
+	{
+		for (float t = 0; !condition(); t += 0.25f)
+		{
+			Assert.True(t < seconds, "timed out");
+			Do("wait 0.25");
+		}
+	}
+}
