@@ -122,6 +122,7 @@ namespace Host
 			var model = Static("_model") as Model;
 			o.AppendLine("scene: " + SceneManager.GetActiveScene().name + (model != null ? ", state: " + model.State : "")
 				+ (Time.timeScale == 0 ? ", paused" : ""));
+			o.AppendLine("  lighting: ambient " + RenderSettings.ambientLight + ", fog " + RenderSettings.fogColor);
 			foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
 				o.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " | "));
 			var type = typeof(BottomMenuButtonView).GetField("_type", BindingFlags.NonPublic | BindingFlags.Instance);

@@ -140,8 +140,7 @@ public class MetaPreviewEmotionIcon : AimHover
 		_isShowed = true;
 
 		_inProgress = false;
-		// This raises the preview-hidden event after showing as well as after hiding.
-		ActiveComponent._viewModel.MetaEventPreviewHidden.Invoke ();
+		ActiveComponent._viewModel.MetaEventPreviewShowed.Invoke ();
 	}
 }
 

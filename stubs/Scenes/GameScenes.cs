@@ -56,10 +56,15 @@ namespace UnityStub
 			return t;
 		}
 
+		static Material Mat(string name)
+		{
+			return new Material(Shader.Find("Standard")) { name = name };
+		}
+
 		static MeshRenderer Renderer(GameObject go, string material)
 		{
 			var mr = go.AddComponent<MeshRenderer>();
-			mr.sharedMaterial = new Material(Shader.Find("Standard")) { name = material };
+			mr.sharedMaterial = Mat(material);
 			return mr;
 		}
 
@@ -70,7 +75,7 @@ namespace UnityStub
 			go.layer = Gaze;
 			go.transform.position = new Vector3(x, y, z);
 			go.transform.localScale = Vector3.one * size;
-			go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = material };
+			go.GetComponent<MeshRenderer>().sharedMaterial = Mat(material);
 		}
 
 		// After each load the persistent Player is placed at this scene's origin (Controller attaches the anchors).
@@ -100,7 +105,7 @@ namespace UnityStub
 			N(head, "RightEyeAnchor", 0.032f, 0, 0, typeof(Camera));
 			Reticle(head);
 			var helmet = Renderer(N(head, "HelmetGeo", 0, 0, 0), "helmet");
-			helmet.enabled = false;
+			helmet.enabled = false; // shown after the first black screen (View.FirstBlackScreenObjects)
 			U(head, "HelmetUI", 0, 0, 1, typeof(Canvas));
 			var subtitles = U(U(head, "CameraUI", 0, 0, 1, typeof(Canvas)), "SubtitlesView", 0, -0.3f, 0);
 			U(subtitles, "SubtitlesText", 0, 0, 0, Txt);
@@ -163,7 +168,7 @@ namespace UnityStub
 				U(w, "EventPreviewPicture", 0, 0.8f, 0, Raw);
 				U(w, "EmotionText", 0, -0.2f, 0, Txt);
 				U(w, "DestinyText", 0, 0.2f, 0, Txt);
-				U(v, "DisableOverlay", 0, 0, -0.01f, Img);
+				U(v, "DisableOverlay", 0, 0, -0.01f);
 				foreach (var t in new[] { "D", "S", "N" })
 				{
 					var g = U(v, t, t == "D" ? -0.25f : t == "S" ? 0 : 0.25f, 0.5f, 0);

@@ -36,7 +36,6 @@ namespace App.Controllers
 		{
 			_model.StateChanged.AddListener(OnStateChanged);
 			_viewModel.UIActivationStarted.AddListener(() => Fire("UIActivationStarted"));
-			_viewModel.MetaEventDrawed.AddListener(() => Fire("MetaEventDrawed"));
 			_viewModel.DestinyStarRedrawed.AddListener(() => Fire("DestinyStarRedrawed"));
 			_viewModel.MetaEventResultDrawed.AddListener(OnMetaEventResultDrawed);
 			_viewModel.MetaFinalDrawed.AddListener(OnMetaFinalDrawed);
