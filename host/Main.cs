@@ -63,6 +63,7 @@ namespace Host
 				case "key": InputState.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Step(0); break;
 				case "tap": GvrViewer.Instance.Tap(); InputState.MouseDown(0); Step(0); break;
 				case "press": Gui.Press(arg); Step(0); break;
+				case "click": InputState.Click(GameObject.Find(arg)); Step(0); break;
 				case "hand": Hand(arg); Step(0); break;
 				case "show": return Show();
 				case "targets": return Targets();
@@ -86,15 +87,15 @@ namespace Host
 		// Runs frames for that many seconds (at least one), keeping the head turned to the looked-at object.
 		static void Step(float seconds)
 		{
-			float end = Time.realtimeSinceStartup + seconds;
-			do
+			// Counted in frames: a relaunch (Relauncher) starts the engine's clock again from 0.
+			int frames = Math.Max(1, (int)Math.Ceiling(seconds / Engine.FrameTime - 1e-4));
+			for (int i = 0; i < frames && !Engine.QuitRequested; i++)
 			{
 				var head = Camera.main;
 				if (_lookAt != null && head != null)
 					head.transform.rotation = Quaternion.LookRotation(_lookAt.position - head.transform.position);
 				Engine.Frame();
 			}
-			while (Time.realtimeSinceStartup < end && !Engine.QuitRequested);
 		}
 
 		static void Hand(string arg)
@@ -123,6 +124,15 @@ namespace Host
 			o.AppendLine("scene: " + SceneManager.GetActiveScene().name + (model != null ? ", state: " + model.State : "")
 				+ (Time.timeScale == 0 ? ", paused" : ""));
 			o.AppendLine("  lighting: ambient " + RenderSettings.ambientLight + ", fog " + RenderSettings.fogColor);
+			var view = Static("_view") as View;
+			if (view != null)
+				o.AppendLine("  view: " + (view.IsFaded() ? "faded" : "clear") + (view.IsFadeInProgress ? ", fading" : "")
+					+ ", cursor " + (Cursor.visible ? "on" : "off") + ", device view " + (UnityEngine.VR.VRSettings.showDeviceView ? "on" : "off"));
+			var reticle = Camera.main != null ? Camera.main.GetComponentInChildren<Reticle>() : null;
+			if (reticle != null)
+				o.AppendLine(string.Format("  reticle: at {0:0.00} m, progress {1:0.00}", reticle.transform.localPosition.z, reticle.Progress));
+			if (GvrController.State == GvrConnectionState.Connected)
+				o.AppendLine("  hand: strokes " + UnityEngine.Object.FindObjectsOfType<TrailRenderer>().Count(t => t.transform.parent == null));
 			foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
 				o.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " | "));
 			var type = typeof(BottomMenuButtonView).GetField("_type", BindingFlags.NonPublic | BindingFlags.Instance);

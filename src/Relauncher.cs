@@ -1,17 +1,15 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public static class Relauncher
 {
 	/// <summary>
-	/// Starts the game over: every root object goes, persistent ones included, and the start
-	/// scene is loaded again with a new Program.
+	/// Starts the game over as a new process would: the engine starts afresh from the start
+	/// scene, which makes a new Program. Called inside a frame, so the old coroutines stop first.
 	/// </summary>
 	public static void Relaunch()
 	{
-		foreach (var t in Object.FindObjectsOfType<Transform>())
-			if (t.parent == null)
-				Object.Destroy(t.gameObject);
-		SceneManager.LoadScene(0);
+		foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>())
+			mb.StopAllCoroutines();
+		UnityStub.Engine.Start("loading");
 	}
 }

@@ -59,6 +59,7 @@ public static class Play
 	public static Model Model { get { return Static<Model>("_model"); } }
 	public static ViewModel ViewModel { get { return Static<ViewModel>("_viewModel"); } }
 	public static StaticData Data { get { return Static<StaticData>("_staticData"); } }
+	public static App.Views.View View { get { return Static<App.Views.View>("_view"); } }
 
 	/// <summary>
 	/// Runs frames until the condition holds, failing after the given game seconds.

@@ -208,6 +208,8 @@ namespace UnityStub
 			var screen = N(N(null, "MovieScreenHolder", 0, 5, 14).transform, "MovieScreen", 0, 0, 0);
 			screen.transform.localScale = new Vector3(8, 4.5f, 1);
 			Renderer(screen, "movie");
+			// A wall to the left the hand controller draws on while the gaze rests on it.
+			Gazed(N(null, "BrushCanvas", -6, 1, 3).transform, 2).gameObject.AddComponent<AimBrushCanvas>();
 		}
 
 		// The cut scene's timeline: the proxy's Animator raises the ANIMATOR_* events over 24 s.

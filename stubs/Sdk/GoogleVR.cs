@@ -21,6 +21,7 @@ public class GvrViewer
     // The device's recentre: the head's yaw (the main camera's local rotation) goes back to straight ahead.
     public void Recenter()
     {
+        Console.WriteLine("[Gvr] Recenter");
         var cam = Camera.main;
         if (cam != null) cam.transform.localRotation = Quaternion.identity;
         RecenterCount++;

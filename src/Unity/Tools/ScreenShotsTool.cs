@@ -15,6 +15,7 @@ namespace Unity.Tools
             tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
             tex.Apply();
             File.WriteAllBytes(pathWithoutExtension + "." + extension, tex.EncodeToPNG());
+            Log.Debug("screenshot: {0}.{1}", pathWithoutExtension, extension);
         }
     }
 }

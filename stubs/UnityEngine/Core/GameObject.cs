@@ -192,5 +192,7 @@ namespace UnityEngine
             }
             return Coroutines.Start(this, routine);
         }
+
+        public void StopAllCoroutines() { Coroutines.StopAll(this); }
     }
 }
