@@ -64,7 +64,7 @@ namespace UnityEngine
             else if (systemTypeInstance == typeof(Sprite)) blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
             else if (systemTypeInstance == typeof(Material)) blank = new Material(Shader.Find("Standard"));
             if (blank == null) return null;
-            blank.name = path;
+            blank.name = System.IO.Path.GetFileName(path);
             Assets.Cache(path, blank);
             return blank;
         }
