@@ -15,6 +15,7 @@ namespace Host
 	public static class HostMain
 	{
 		static Transform _lookAt;
+		static AimTarget[] _targets = new AimTarget[0];
 
 		public static int Main(string[] args)
 		{
@@ -54,10 +55,11 @@ namespace Host
 			switch (cmd)
 			{
 				case "look":
-					var go = GameObject.Find(arg);
+					var go = arg.StartsWith("#") ? _targets[int.Parse(arg.Substring(1)) - 1].gameObject : GameObject.Find(arg);
 					if (go == null) throw new ArgumentException("no active object " + arg);
 					_lookAt = go.transform;
-					Step(1);
+					// A second and a frame, so a default 1 s dwell completes while looking.
+					Step(1f + Engine.FrameTime);
 					break;
 				case "wait": Step(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "key": InputState.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Step(0); break;
@@ -150,8 +152,14 @@ namespace Host
 		static string Targets()
 		{
 			var o = new StringBuilder();
-			foreach (var t in UnityEngine.Object.FindObjectsOfType<AimTarget>().Where(t => t.enabled).OrderBy(t => t.name))
-				o.AppendLine("  target " + t.name + " " + t.transform.position + " dwell " + t.ActivationDuration + "s");
+			_targets = UnityEngine.Object.FindObjectsOfType<AimTarget>().Where(t => t.enabled).OrderBy(t => t.name).ToArray();
+			for (int i = 0; i < _targets.Length; i++)
+			{
+				var t = _targets[i];
+				var node = t.GetComponent<R4.RacingNode>();
+				o.AppendLine("  #" + (i + 1) + " target " + t.name + " " + t.transform.position + " dwell " + t.ActivationDuration + "s"
+					+ (node != null ? " " + node.Type + " " + node.Transmitter : ""));
+			}
 			return o.ToString();
 		}
 	}

@@ -22,7 +22,7 @@ public class AssistantDebug : ActiveComponent
 		var sd = Program.LoadStaticData();
 		// Model and view model must exist before Init and before the assistant is initialised,
 		// since both subscribe to them.
-		InitGeneralComponents(new Model(), null, null, new ViewModel(), sd);
+		InitGeneralComponents(new Model { PersistentModel = new PersistentModel() }, null, null, new ViewModel(), sd);
 		_model.ComplexitySet = _staticData.GetSet(Complexity.Easy);
 		Init();
 		_assistant.Init();

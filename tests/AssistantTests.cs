@@ -61,8 +61,8 @@ public class AssistantTests
 
 		Assert.Equal(new[] { AssistantEvent.Emotions, AssistantEvent.Theory, AssistantEvent.Serotonin, AssistantEvent.Dopamine,
 			AssistantEvent.Noradrenaline, AssistantEvent.DropperTutorial, AssistantEvent.MediatorsToEmotions }, events);
-		Assert.Equal(new[] { "Neuron on geo1", "Serotonin Transmitters/Serotonin on yellow01", "Dopamine Transmitters/Dopamine on blue03",
-			"Noradrenaline Transmitters/Noradrenaline on green02", "Dropper Transmitters/Dropper on red03" }, overtips);
+		Assert.Equal(new[] { "Neuron on geo1", "Serotonin Serotonin on yellow01", "Dopamine Dopamine on blue03",
+			"Noradrenaline Noradrenaline on green02", "Dropper Dropper on red03" }, overtips);
 		Assert.Contains(AssistantEvent.MediatorsToEmotions, Play.ViewModel.PlayedEvents);
 	}
 
@@ -160,7 +160,7 @@ public class AssistantTests
 
 		var sprite = Resources.Load<Sprite>("Transmitters/Dopamine");
 		var clones = new OvertipView[] { view.ShowTextOvertip(a, "x"), view.ShowTextOvertip(b, "y"), view.ShowImageOvertip(a, sprite), view.ShowTrophyOvertip(b) };
-		Assert.Equal(new[] { "x on menu01", "y on menu05", " Transmitters/Dopamine on menu01", " on menu05" }, clones.Select(Shown));
+		Assert.Equal(new[] { "x on menu01", "y on menu05", " Dopamine on menu01", " on menu05" }, clones.Select(Shown));
 		Assert.Equal(4, clones.Distinct().Count());
 		Assert.All(clones, c => Assert.True(c.gameObject.activeSelf && c.name.EndsWith("(Clone)")));
 		Assert.Null(GameObject.Find("TextOvertip"));

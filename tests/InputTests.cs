@@ -83,9 +83,10 @@ public class InputTests
 	{
 		BootToMenu();
 		var first = Program.Instance;
+		var model = Play.Model;
 		Play.Do("key Pause", "look RestartButton", "wait 1.5");
 		Assert.Same(first, Program.Instance);
-		Play.Until(() => Program.Instance != first && Play.Model.State == ScenarioState.MainMenu);
+		Play.Until(() => Program.Instance != first && Play.Model != model && Play.Model.State == ScenarioState.MainMenu);
 		Assert.Equal(2, Play.Model.PersistentModel.LaunchNumber);
 		Assert.False(PauseMenuController.IsPaused);
 		Assert.DoesNotContain(Play.Logs, l => l.StartsWith("Exception"));

@@ -8,6 +8,7 @@ namespace UnityStub
 			GameScenes.Register();
 			RacingScene.Register();
 			GameScenes.RegisterLate();
+			DebugScenes.Register();
 		}
 	}
 }
