@@ -352,7 +352,7 @@ public class TrackGenerator : MonoBehaviour
                         {
                             var vertex = childTransform.transform.TransformPoint(meshFilter.sharedMesh.vertices[v0]);
                             var nPos = refPoint + rotation * new Vector3(vertex.x, vertex.y, Flipzy ? -vertex.z : vertex.z);
-                            CurveType type = v0 >= lastVertex ? CurveType.Flight2 : CurveType.Flight;
+                            CurveType type = v0 >= lastVertex ? CurveType.Straight : CurveType.Cutscene;
                             _distance += (pp - nPos).magnitude;
                             AddSlice(d += tscale, nPos, pt, pn, v, n, u, type, _distance, 1.0f, step * (v0 + 1));
                             AddTriangles(t);
@@ -369,7 +369,7 @@ public class TrackGenerator : MonoBehaviour
                 curSegCount++;
                 bool nextIsCut = CutsceneTracks.Count > 0 && cpoints.Count > 0 && cpoints[0] == curSegCount;
                 var pp2 = pp + pt * SegmentLength;
-                CurveType type = nextIsCut ? CurveType.Flight2 : CurveType.Straight;
+                CurveType type = nextIsCut ? CurveType.Cutscene : CurveType.Straight;
                 float speed = nextIsCut ? 0.0f : 1.0f;
                 _distance += SegmentLength;
                 AddSlice(d += tscale, pp2, pt, pn, v, n, u, type, _distance, 1, speed);

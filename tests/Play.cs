@@ -37,6 +37,9 @@ public static class Play
 	public static void Boot(string scene = "loading", string dataFolder = null)
 	{
 		Engine.DataPath = dataFolder ?? NewDataFolder();
+		// The device outlives an engine start: a test that connected the hand controller leaves it connected.
+		GvrController.State = GvrConnectionState.Disconnected;
+		GvrController.IsTouching = false;
 		UnityEngine.Random.InitState(1);
 		Logs.Clear();
 		HostMain.Start(scene);

@@ -261,7 +261,7 @@ namespace R4
                 shufIndices.Add(i);
             }
 
-            shufIndices.Shuffle();
+            Extensions.Shuffle(shufIndices);
             return shufIndices;
         }
 
@@ -420,10 +420,10 @@ namespace R4
                 var curveType = _pipe.MovementData[curve].Type;
                 if (curveType == CurveType.Straight)
                 {
-                    float factor = (1f / SegmentCount) * ci;
+                    float factor = (1f / SegmentCount) * segCount;
                     RacingConfig rcfg = RacingConfig.Lerp(RacingConfigA, RacingConfigB, factor);
                     var type = SegmentType.Normal;
-                    if (neuronSegmentIndices.Count > 0 && neuronSegmentIndices[0] == ci)
+                    if (neuronSegmentIndices.Count > 0 && neuronSegmentIndices[0] == segCount)
                     {
                         type = SegmentType.Special;
                         neuronSegmentIndices.RemoveAt(0);
@@ -1040,10 +1040,9 @@ namespace R4
 
                         var proxIndices = GetShuffledList(0, playableNodes.Count);
 
-                        // Each pass shrinks the squared search radius by 15%, for example 3600 to
-                        // 3060 when ChainRadius is 60. The loop ends only once a neighbour has
-                        // been found.
-                        while (racingNode.ProximityNeurons.Count == 0)
+                        // One pass: the first free node within ChainRadius becomes the neighbour;
+                        // a root with none stays a simple node.
+                        if (racingNode.ProximityNeurons.Count == 0)
                         {
                             for (ii = 0; ii < playableNodes.Count; ++ii)
                             {
@@ -1073,7 +1072,6 @@ namespace R4
                                     break;
                                 }
                             }
-                            r2 = r2 * 0.85f;
                         }
 
                         if (racingNode.ProximityNeurons.Count == 0)
@@ -1807,8 +1805,8 @@ namespace R4
         }
 
         /// <summary>
-        /// _segmentsPassed indexes SegmentList. Only Straight segments count as playable progress,
-        /// and that count minus one, divided by SegmentCount, is reported clamped to 0..1.
+        /// _segmentsPassed indexes SegmentList. Only Straight segments count as playable; progress
+        /// is reported once a frame by AdvanceObjectOnPipe, from the track length.
         /// </summary>
         private void OnAdvanceSegmentFinished(CurveType curType, CurveType nextType)
         {
@@ -1820,7 +1818,6 @@ namespace R4
             if (curType == CurveType.Straight)
             {
                 _playableSegmentsPassed++;
-                Logic.UpdateProgressModel(Mathf.Clamp01((float)(_playableSegmentsPassed - 1) / SegmentCount));
             }
 
             if (curType == CurveType.Straight && nextType == CurveType.Cutscene)

@@ -11,7 +11,7 @@ namespace UnityStub
 {
 	public static class RacingScene
 	{
-		const int ActiveNodes = 20, PassiveNodes = 12;
+		const int ActiveNodes = 28, PassiveNodes = 12;
 
 		public static void Register()
 		{
@@ -65,7 +65,7 @@ namespace UnityStub
 			{
 				float a = i * 2.4f, r = 10 + i % 5 * 5;
 				var node = N(root, i < ActiveNodes ? "race_" + (4 + i % 3 * 2) + "_active_" + i.ToString("00") : "cell_" + i.ToString("00"),
-					Mathf.Cos(a) * r, Mathf.Sin(a) * r, 3 + i * 3);
+					Mathf.Cos(a) * r, Mathf.Sin(a) * r, 2 + i * 2.4f);
 				node.AddComponent<MeshFilter>().sharedMesh = mesh;
 				Renderer(node, mat);
 			}
@@ -94,6 +94,8 @@ namespace UnityStub
 		{
 			// The persistent Player is put back here (origin, facing +Z) after each load of this scene.
 			N(null, "PlayerAnchor", 0, 0, 0).AddComponent<SceneAnchor>().Target = "Player";
+			// The light the lighting presets tint (ColorSet takes the first Light found).
+			N(null, "Directional Light", 0, 10, 0).AddComponent<Light>();
 
 			// The event picture 120 units ahead; a child named after a start texture is where the first-stage flight ends.
 			var screen = N(null, "EventScreen", 0, 2, 120);
@@ -108,8 +110,22 @@ namespace UnityStub
 			pipe.AssignedMaterial = Mat("track");
 			// The path meshes here are authored along +Z, as is the world: mirroring z would send the flight away from the marker.
 			pipe.Flipzy = false;
+			// The in-track cut scene: child 0 holds its path, 120 units along +Z swinging 15 units aside and back.
+			var cut = Assets.Prefab("cutscene_track");
+			var cutPath = new Mesh { name = "cutscene_path" };
+			var cutPoints = new Vector3[13];
+			for (int i = 0; i < cutPoints.Length; i++)
+				cutPoints[i] = new Vector3(Mathf.Sin(i * Mathf.PI / 12) * 15, 0, i * 10);
+			cutPath.vertices = cutPoints;
+			N(cut, "path", 0, 0, 0).AddComponent<MeshFilter>().sharedMesh = cutPath;
+			Renderer(N(cut, "tunnel", 0, 0, 60), Mat("cutscene"));
+			pipe.CutsceneTracks.Add(cut);
 
 			var rc = map.AddComponent<RacingController>();
+			// Races without the fly-in start 50 units before the first playable segment, 20 before the ready trigger (-30).
+			rc.PlayerStartDistance = -50;
+			// The chain shot flies at this many units a second (the linked neuron is at most ChainRadius 60 away).
+			rc.ChainShotSpeed = 40;
 			var neuron = Mat("neuron");
 			rc.ActiveNeuronMaterial1 = Mat("neuron_active");
 			rc.ActiveNeuronMaterial1.SetColor("_PulseColor", Color.white);

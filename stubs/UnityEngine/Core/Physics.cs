@@ -127,7 +127,9 @@ namespace UnityEngine
             return hit;
         }
 
-        // Trigger detection: colliders whose centre moved since the last step are swept against the others.
+        // Trigger detection: colliders whose centre moved since the last step are swept against the others. A move longer
+        // than MaxSweep in one step is a transform set directly (a teleport): as in Unity, only its end is tested.
+        const float MaxSweep = 10f;
         static readonly Dictionary<Collider, Vector3> s_Last = new Dictionary<Collider, Vector3>();
         static readonly HashSet<Tuple<Collider, Collider>> s_Touching = new HashSet<Tuple<Collider, Collider>>();
 
@@ -149,8 +151,11 @@ namespace UnityEngine
             for (int i = 0; i < live.Count; i++)
             {
                 Vector3 last;
-                if (s_Last.TryGetValue(live[i], out last)) moves[i] = shapes[i].Centre - last;
-                if (moves[i].sqrMagnitude > 0f) movers.Add(i);
+                if (s_Last.TryGetValue(live[i], out last) && last != shapes[i].Centre)
+                {
+                    movers.Add(i);
+                    if ((shapes[i].Centre - last).magnitude <= MaxSweep) moves[i] = shapes[i].Centre - last;
+                }
                 now[live[i]] = shapes[i].Centre;
             }
             s_Last.Clear();

@@ -77,6 +77,11 @@ namespace App.Views.Meta
 			_menu.OnSelected.AddListener (OnButtonPressed);
 		}
 
+		protected override void OnACEnabled ()
+		{
+			SwitchChildren (true);
+		}
+
 		private void OnButtonPressed (BottomMenuButton type)
 		{
 			if (!IsEnabled)
