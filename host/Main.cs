@@ -137,6 +137,9 @@ namespace Host
 				o.AppendLine("  hand: strokes " + UnityEngine.Object.FindObjectsOfType<TrailRenderer>().Count(t => t.transform.parent == null));
 			foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
 				o.AppendLine("  text " + t.name + ": " + t.text.Replace("\n", " | "));
+			var target = typeof(OvertipView).GetField("_target", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (var v in UnityEngine.Object.FindObjectsOfType<OvertipView>().Where(v => v.name.StartsWith("ImageOvertip") && target.GetValue(v) != null))
+				o.AppendLine("  image overtip over " + ((Transform)target.GetValue(v)).name);
 			var type = typeof(BottomMenuButtonView).GetField("_type", BindingFlags.NonPublic | BindingFlags.Instance);
 			foreach (var b in UnityEngine.Object.FindObjectsOfType<BottomMenuButtonView>().OrderBy(b => b.name))
 			{
