@@ -25,6 +25,7 @@ namespace Host
 				if (args[i] == "--data") Engine.DataPath = System.IO.Path.GetFullPath(args[i + 1]);
 				else if (args[i] == "--scene") scene = args[i + 1];
 				else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[i + 1]));
+				else if (args[i] == "--gamepad") InputState.JoystickNames = new[] { args[i + 1] };
 			}
 			Start(scene);
 			string line;

@@ -224,6 +224,7 @@ namespace UnityStub
         static readonly List<GameObject> s_Clicks = new List<GameObject>();
 
         public static Vector3 MousePosition;
+        // The connected gamepads: devices, so they stay across Engine.Start.
         public static string[] JoystickNames = new string[0];
 
         public static void KeyDown(KeyCode key) { s_NextKeys.Add(key); }
@@ -248,7 +249,6 @@ namespace UnityStub
         {
             s_Keys.Clear(); s_Buttons.Clear(); s_NextKeys.Clear(); s_NextButtons.Clear(); s_Clicks.Clear();
             MousePosition = Vector3.zero;
-            JoystickNames = new string[0];
         }
     }
 }
