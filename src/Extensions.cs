@@ -66,8 +66,7 @@ public static class Extensions
 
 	public static T GetOrCreate<T>(this GameObject go) where T : Component
 	{
-		var component = go.GetComponent<T>();
-		return component != null ? component : go.AddComponent<T>();
+		return Unity.Components.Scene.Scene.GetOrCreate<T>(go);
 	}
 
 	/// <summary>

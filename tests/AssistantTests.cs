@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using App.Controllers;
 using App.Data;
-using App.Models;
 using App.Views;
 using UnityEngine;
 using Unity.Components.SoundsManager.Tools;
@@ -12,22 +11,14 @@ using Xunit;
 using Text = UnityEngine.UI.Text;
 
 /// <summary>
-/// The tutorial cut scene, the assistant's spoken hints with subtitles, and overtips.
+/// Issue 7: the tutorial cut scene, the assistant's spoken hints with subtitles, and overtips.
 /// </summary>
 public class AssistantTests
 {
-	static void ToMainMenu(string dataFolder = null)
-	{
-		Play.Boot(dataFolder: dataFolder);
-		Play.Until(() => Play.Model.State == ScenarioState.MainMenu);
-	}
-
 	// Puts an action for that event into the loaded static data's assistant table.
 	static void SetAction(AssistantAction action)
 	{
-		var table = (Dictionary<AssistantEvent, AssistantAction>)typeof(StaticData)
-			.GetField("_assitantData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Play.Data);
-		table[action.Event] = action;
+		Play.Field<Dictionary<AssistantEvent, AssistantAction>>(Play.Data, "_assitantData")[action.Event] = action;
 	}
 
 	// Fires the event and tells whether the assistant queued it.
@@ -49,7 +40,7 @@ public class AssistantTests
 	[Fact]
 	public void CutSceneRaisesAssistantEventsAndOvertipsThenLeadsToTheRace()
 	{
-		ToMainMenu();
+		Play.ToMainMenu();
 		Play.Do("look menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.TutorialCutScene);
 		var events = new List<AssistantEvent>();
@@ -69,7 +60,7 @@ public class AssistantTests
 	[Fact]
 	public void AssistantEventPlaysItsDialogsInTurnOnceQueued()
 	{
-		ToMainMenu();
+		Play.ToMainMenu();
 		// The first line has a one-second voice clip, so the break follows it; the second has none and lasts its Duration.
 		Assets.Resource("Dialogs/dlg_DestinyChanged1", () => AudioClip.Create("voice", 44100, 1, 44100, false));
 		SetAction(new AssistantAction { Event = AssistantEvent.DestinyChanged, StartId = "dlg_DestinyChanged1", EndId = "dlg_DestinyChanged2" });
@@ -92,7 +83,7 @@ public class AssistantTests
 	[InlineData("school1_start", null, 1f)]
 	public void ParametrizedEventPlaysItsIdAsADialogOrAsAVoiceWithoutText(string id, string shown, float seconds)
 	{
-		ToMainMenu();
+		Play.ToMainMenu();
 		Play.ViewModel.ParametrizedAssistantEvent.Invoke(id);
 		Play.Do("wait 0.2");
 		Assert.Equal(shown, Play.ViewModel.CurrentDialog?.Id);
@@ -104,7 +95,7 @@ public class AssistantTests
 	[Fact]
 	public void SubtitlesShowEachDialogAndClearAfter()
 	{
-		ToMainMenu();
+		Play.ToMainMenu();
 		Dialog good;
 		Assert.True(Play.Data.TryGetDialog("dlg_FinalGood1", out good));
 
@@ -119,7 +110,7 @@ public class AssistantTests
 	[InlineData("look menu03")]
 	public void InterruptInputOrStateChangeStopsTheQueue(string input)
 	{
-		ToMainMenu();
+		Play.ToMainMenu();
 		Play.Data.Config.VrMode = VRSwitcher.VRMode.On;
 		Assets.Resource("Dialogs/dlg_FinalGood1", () => AudioClip.Create("voice", 44100 * 60, 1, 44100, false));
 		var seen = new List<string>();
@@ -140,8 +131,8 @@ public class AssistantTests
 	[Fact]
 	public void OvertipsReplaceHideCloneAndFollowTheirTargets()
 	{
-		ToMainMenu();
-		var view = Object.FindObjectOfType<View>();
+		Play.ToMainMenu();
+		var view = Play.View;
 		GameObject a = GameObject.Find("menu01"), b = GameObject.Find("menu05");
 
 		var first = view.ShowSingleOvertip(a, "A", null, 5);
@@ -181,7 +172,7 @@ public class AssistantTests
 		var folder = Play.NewDataFolder();
 		bool Launch()
 		{
-			ToMainMenu(folder);
+			Play.ToMainMenu(folder);
 			Logic.SelectComplexity(complexity);
 			SetAction(new AssistantAction { Event = AssistantEvent.HardCollected, ExecType = exec, StartId = "dlg_HardCollected1" });
 			return Fire(AssistantEvent.HardCollected);
@@ -201,7 +192,7 @@ public class AssistantTests
 	[InlineData(DialogSequenceFreq.Probably, 0, 0, false, false)]
 	public void PlayFreqGatesTheRepeat(DialogSequenceFreq freq, float value, float pause, bool first, bool second)
 	{
-		ToMainMenu();
+		Play.ToMainMenu();
 		SetAction(new AssistantAction { Event = AssistantEvent.HardCollected, PlayFreq = freq, Value = value, StartId = "dlg_HardCollected1" });
 
 		Assert.Equal(first, Fire(AssistantEvent.HardCollected));

@@ -6,26 +6,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityStub;
 using Xunit;
-using Text = UnityEngine.UI.Text;
 
 /// <summary>
-/// The debug and sample scenes, each started on its own as pressing play in it, and the editor tools.
+/// Issue 10: the debug and sample scenes, each started on its own as pressing play in it, and the editor tools.
 /// </summary>
 public class DebugSceneTests
 {
-	static GameObject Find(string name)
-	{
-		return GameObject.Find(name);
-	}
-
-	static string TextOf(string name)
-	{
-		return Find(name).GetComponent<Text>().text;
-	}
-
 	static float Pulse(string node)
 	{
-		return Find(node).GetComponent<MeshRenderer>().material.GetFloat("_PulseProgress");
+		return GameObject.Find(node).GetComponent<MeshRenderer>().material.GetFloat("_PulseProgress");
 	}
 
 	static void Near(Vector3 expected, Vector3 actual)
@@ -39,17 +28,17 @@ public class DebugSceneTests
 		typeof(ActiveComponent).GetProperty("IsGeneralInited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		typeof(ActiveComponent).GetField("_viewModel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Play.Boot("debugstarter");
-		Assert.Equal("PlayerAnchor", Find("Player").transform.parent.name);
+		Assert.Equal("PlayerAnchor", GameObject.Find("Player").transform.parent.name);
 		Play.Do("look cube", "wait 0.5");
 		Assert.True(Play.ViewModel.IsTargetRaycasted);
-		Assert.Same(Find("cube").GetComponent<AimTarget>(), AimTarget.Current);
+		Assert.Same(GameObject.Find("cube").GetComponent<AimTarget>(), AimTarget.Current);
 
 		Engine.DebugBuild = false;
 		try
 		{
 			Play.Boot("debugstarter");
-			Assert.Null(Find("DebugStarter"));
-			Assert.Null(Find("Player").transform.parent);
+			Assert.Null(GameObject.Find("DebugStarter"));
+			Assert.Null(GameObject.Find("Player").transform.parent);
 		}
 		finally
 		{
@@ -75,10 +64,10 @@ public class DebugSceneTests
 	{
 		Play.Boot("assistantdebug");
 		Play.Do("press Theory", "press CriticalPoint", "wait 0.2");
-		Assert.Equal(TextResources.GetString("dlg_CriticalPoint1"), TextOf("SubtitlesText"));
+		Assert.Equal(TextResources.GetString("dlg_CriticalPoint1"), Play.Text("SubtitlesText"));
 
 		Play.Do("wait 3", "press Test Dialogs", "press Theory", "wait 0.2");
-		Assert.Equal(TextResources.GetString("dlg_Theory1"), TextOf("SubtitlesText"));
+		Assert.Equal(TextResources.GetString("dlg_Theory1"), Play.Text("SubtitlesText"));
 	}
 
 	[Fact]
@@ -95,8 +84,8 @@ public class DebugSceneTests
 	public void NeuralNetworkRealTrainsOnItsSamplesAndTests()
 	{
 		Play.Boot("nnreal");
-		Assert.NotNull(Find("n_0_2"));
-		Assert.NotNull(Find("n_2_0"));
+		Assert.NotNull(GameObject.Find("n_0_2"));
+		Assert.NotNull(GameObject.Find("n_2_0"));
 		Play.Do("press Start");
 		Assert.EndsWith("4/4", Play.Logs.Last(l => l.StartsWith("Log epoch ")));
 		Assert.Equal(6, Play.Logs.Count(l => l.StartsWith("Warning result Input=")));
@@ -119,16 +108,16 @@ public class DebugSceneTests
 	{
 		Play.Boot("nnetwork");
 		Play.Do("wait 4");
-		Assert.Equal("result S=4 D=3 N=0", TextOf("Result"));
+		Assert.Equal("result S=4 D=3 N=0", Play.Text("Result"));
 
 		Play.Do("click s", "click a", "wait 4");
-		Assert.Equal("result S=0 D=6 N=0", TextOf("Result"));
+		Assert.Equal("result S=0 D=6 N=0", Play.Text("Result"));
 
 		Play.Do("click d", "key Escape", "click d", "click b", "wait 4");
-		Assert.Equal("result S=0 D=3 N=2", TextOf("Result"));
+		Assert.Equal("result S=0 D=3 N=2", Play.Text("Result"));
 
 		Play.Do("press Reset", "wait 5");
-		Assert.Equal("result S=4 D=3 N=0", TextOf("Result"));
+		Assert.Equal("result S=4 D=3 N=0", Play.Text("Result"));
 	}
 
 	[Fact]
@@ -146,17 +135,16 @@ public class DebugSceneTests
 	public void SphereCanvasTestPinsTheOvertipWhereTheHeadLooks()
 	{
 		Play.Boot("spherecanvas");
-		var overtip = Find("OgranelleOvertip").transform;
+		var overtip = GameObject.Find("OgranelleOvertip").transform;
 		Play.Do("look up", "key Space");
-		Near(2 * Find("up").transform.position.normalized, overtip.position);
+		Near(2 * GameObject.Find("up").transform.position.normalized, overtip.position);
 		Play.Do("look left", "key Space");
-		Near(2 * Find("left").transform.position.normalized, overtip.position);
+		Near(2 * GameObject.Find("left").transform.position.normalized, overtip.position);
 	}
 
 	[Fact]
 	public void WwiseTestLoadsItsBankAndPostsItsEvent()
 	{
-		AkSoundEngine.Calls.Clear();
 		Play.Boot("wwisetest");
 		Play.Do("press Wwise Test");
 		Assert.Equal(new[] { "LoadBank Test", "PostEvent Play_Test" }, AkSoundEngine.Calls);
@@ -167,45 +155,45 @@ public class DebugSceneTests
 	{
 		Play.Boot("helpers");
 		var widget = Object.FindObjectOfType<InfoWidgetView>();
-		Play.Until(() => TextOf("Counters") == "50% of " + widget.SecondValue, 5);
-		Assert.Equal("", TextOf("Label"));
+		Play.Until(() => Play.Text("Counters") == "50% of " + widget.SecondValue, 5);
+		Assert.Equal("", Play.Text("Label"));
 		Assert.True(widget.Image.enabled);
 
-		Assert.Equal(TextResources.GetString("btn_Start"), TextOf("StartLabel"));
+		Assert.Equal(TextResources.GetString("btn_Start"), Play.Text("StartLabel"));
 		var data = Program.LoadStaticData();
 		App.Data.Text text;
 		data.TryGetText("btn_Start", out text);
 		text.en = "Go";
 		TextResources.Init(data);
-		Assert.Equal("Go", TextOf("StartLabel"));
+		Assert.Equal("Go", Play.Text("StartLabel"));
 		TextResources.Init(Program.LoadStaticData());
 
 		Assert.Contains("Error data assert: Unable to init creeps without sprite", Play.Logs);
-		Assert.Null(Find("CreepWaves").GetComponent<CreepWavesController>());
+		Assert.Null(GameObject.Find("CreepWaves").GetComponent<CreepWavesController>());
 	}
 
 	[Fact]
 	public void RotationHelpersFollowTheHead()
 	{
 		Play.Boot("helpers");
-		var keyhole = Find("Keyhole").transform;
+		var keyhole = GameObject.Find("Keyhole").transform;
 		Play.Do("look right", "wait 0.5");
 		float limit = Vector3.Angle(Vector3.forward, new Vector3(-2, 0, 5));
 		Assert.Equal(180 + Camera.main.transform.eulerAngles.y - limit, keyhole.eulerAngles.y, 1);
 		Play.Do("look Keyhole", "wait 1");
 		Assert.True(Quaternion.Angle(Quaternion.identity, keyhole.rotation) < 1);
 
-		Near(new Vector3(0.6f, 0, 0.8f), Find("LookAt").transform.forward);
+		Near(new Vector3(0.6f, 0, 0.8f), GameObject.Find("LookAt").transform.forward);
 	}
 
 	[Fact]
 	public void EditorToolsCopyLodSettingsAndSizeColliders()
 	{
 		Play.Boot("editortools");
-		Find("LODs").GetComponent<R4.LODMaker>().Make();
+		GameObject.Find("LODs").GetComponent<R4.LODMaker>().Make();
 		foreach (var child in new[] { "lod_a", "lod_b" })
 		{
-			var group = Find(child).GetComponent<LODGroup>();
+			var group = GameObject.Find(child).GetComponent<LODGroup>();
 			Assert.True(group.animateCrossFading);
 			Assert.Equal(LODFadeMode.SpeedTree, group.fadeMode);
 			Assert.Equal(new Vector3(0, 1, 0), group.localReferencePoint);
@@ -214,10 +202,10 @@ public class DebugSceneTests
 		new GameObject("bare").AddComponent<R4.LODMaker>().Make();
 		Assert.Contains("Error No LODGroup on parent !", Play.Logs);
 
-		Find("Colliders").GetComponent<ColliderProvider>().Make();
-		Assert.Equal(6, Find("race_4_active_01").GetComponent<SphereCollider>().radius);
-		Assert.True(Find("a_2_b").GetComponent<SphereCollider>().isTrigger);
-		Assert.Equal(3, Find("a_2_b").GetComponent<SphereCollider>().radius);
-		Assert.Null(Find("cell_01").GetComponent<SphereCollider>());
+		GameObject.Find("Colliders").GetComponent<ColliderProvider>().Make();
+		Assert.Equal(6, GameObject.Find("race_4_active_01").GetComponent<SphereCollider>().radius);
+		Assert.True(GameObject.Find("a_2_b").GetComponent<SphereCollider>().isTrigger);
+		Assert.Equal(3, GameObject.Find("a_2_b").GetComponent<SphereCollider>().radius);
+		Assert.Null(GameObject.Find("cell_01").GetComponent<SphereCollider>());
 	}
 }

@@ -18,10 +18,7 @@ public class FeedbackTests
 		var data = Play.NewDataFolder();
 		Play.Boot(dataFolder: data);
 		Play.Do("quit");
-		AkSoundEngine.Calls.Clear();
-		Analytics.Sent.Clear();
-		Play.Boot(dataFolder: data);
-		Play.Until(() => Play.Model.State == ScenarioState.MainMenu);
+		Play.ToMainMenu(data);
 	}
 
 	// Main menu → destiny selection → the first stage of "family", drawn.
@@ -39,7 +36,7 @@ public class FeedbackTests
 	static string[] PlayStage(int level)
 	{
 		int results = Posted("EventResult");
-		Play.Do("look MetaCounter", "wait 0.5", "look menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.Racing);
 		var r = Play.Model.Racing;
 		var neuron = Camera.main.gameObject;
@@ -110,7 +107,7 @@ public class FeedbackTests
 		Play.Do("look menu04", "wait 2");
 		ToFirstStage();
 		PlayStage(0);
-		Play.Do("look MetaCounter", "wait 0.5", "look menu03");
+		Play.Press("menu03");
 		Play.Until(() => Posted("MetaEventDrawed") == 2);
 		Play.Do("look menu01");
 		Play.Until(() => Play.Model.State == ScenarioState.DestinySelectionMenu);
@@ -148,7 +145,7 @@ public class FeedbackTests
 		Play.Do("look destinty01");
 		Play.Until(() => Play.Model.State == ScenarioState.MetaStrategy);
 		shown("event");
-		Play.Do("look MetaCounter", "wait 0.5", "look menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.Racing);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Light>());
 		var art = PresetShown();
@@ -187,7 +184,7 @@ public class FeedbackTests
 		{
 			int stages = Posted("MetaEventDrawed");
 			PlayStage(level);
-			Play.Do("look MetaCounter", "wait 0.5", "look menu03");
+			Play.Press("menu03");
 			Play.Until(() => Posted("MetaEventDrawed") > stages || Posted("Final") > 0);
 		}
 		Assert.Equal("Final destiny=" + Play.Model.FinalDestiny.Data.Id + ", type=" + type, Event(Analytics.Sent.Single(e => e.Key == "Final")));
@@ -200,7 +197,7 @@ public class FeedbackTests
 	{
 		SecondLaunch();
 		ToFirstStage();
-		Play.Do("look MetaCounter", "wait 0.5", "look menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.Racing);
 		var from = Flash.Cset.Presets[Flash.To()].Name;
 		int queued = Flash.records.Count;

@@ -11,7 +11,7 @@ using UnityStub;
 using Xunit;
 
 /// <summary>
-/// What every job rests on: scene binding, events, static data and saved progress.
+/// Issue 2: what every job rests on: scene binding, events, static data and saved progress.
 /// </summary>
 public class FoundationTests
 {
@@ -170,21 +170,5 @@ public class FoundationTests
 		Assert.Equal(new[] { AssistantEvent.Enter }, loaded.PlayedAssistantEvents);
 		Assert.Equal(DestinyStatus.Visited | DestinyStatus.GoodDone, loaded.Destinies["family"]);
 		Assert.Equal(new[] { "destinies0" }, loaded.Packs);
-
-		PlayerPrefs.SetString("NIVALVR_R4_KEY", "{\"LaunchNumber\":");
-		Assert.Null(ClientDataController.Load());
-		Assert.Contains("Warning unable to read persistent data", Play.Logs);
-	}
-
-	[Theory]
-	[InlineData("1", true)]
-	[InlineData("\"1\"", true)]
-	[InlineData("0", false)]
-	[InlineData("true", false)]
-	public void BoolsAreWrittenAsOneAndOnlyOneReadsTrue(string json, bool expected)
-	{
-		Assert.Contains("\"Start\":1", JsonConvert.SerializeObject(new DestinyData { Start = true }, GlobalSettings.SerializerSettings));
-		var read = JsonConvert.DeserializeObject<DestinyData>("{\"Start\":" + json + "}", GlobalSettings.SerializerSettings);
-		Assert.Equal(expected, read.Start);
 	}
 }

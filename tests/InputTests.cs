@@ -18,9 +18,8 @@ public class InputTests
 {
 	static void BootToMenu()
 	{
-		Play.Boot();
-		Play.Until(() => Play.Model.State == ScenarioState.MainMenu && !Play.View.IsFadeInProgress && !Play.ViewModel.AssistantIsWorking);
-		AkSoundEngine.Calls.Clear();
+		Play.ToMainMenu();
+		Play.Until(() => !Play.View.IsFadeInProgress && !Play.ViewModel.AssistantIsWorking);
 	}
 
 	// Runs single frames until the condition holds.
@@ -143,7 +142,6 @@ public class InputTests
 	public void HandFollowsTheControllerAndDrawsOnTheBrushCanvas()
 	{
 		BootToMenu();
-		Analytics.Sent.Clear();
 		Play.Do("hand connect", "hand turn 10 20");
 		Assert.True(Play.ViewModel.IsHandPresented);
 		var hand = GameObject.Find("Hand").transform;

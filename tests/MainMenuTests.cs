@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using App.Controllers;
 using App.Data;
@@ -27,12 +26,6 @@ public class MainMenuTests
 		return folder;
 	}
 
-	static void BootToMenu(string folder)
-	{
-		Play.Boot(dataFolder: folder);
-		Play.Until(() => Play.Model.State == ScenarioState.MainMenu);
-	}
-
 	// The bound bottom-menu slots as "menu01 Back, menu04 BuyPack".
 	static string Slots()
 	{
@@ -47,11 +40,6 @@ public class MainMenuTests
 		Play.Do("wait 1");
 	}
 
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-	}
-
 	static bool Targetable(string cube)
 	{
 		return GameObject.Find(cube).GetComponent<AimTarget>().enabled;
@@ -61,13 +49,13 @@ public class MainMenuTests
 	public void StartLeadsIntoTheTutorialFirstThenIntoDestinySelectionAndReplayTutorialAlways()
 	{
 		var folder = Play.NewDataFolder();
-		BootToMenu(folder);
+		Play.ToMainMenu(folder);
 		Assert.Equal("menu01 ReplayTutorial, menu03 Start, menu05 ReplayTutorial", Slots());
 		Select("menu03", ScenarioState.MetaStrategy);
 		Assert.True(Play.Model.IsTutorial);
 		Assert.Equal(Play.Data.Settings.TutorialDestinyId, Play.Model.StartDestiny.Id);
 
-		BootToMenu(folder);
+		Play.ToMainMenu(folder);
 		Assert.Equal("menu01 ReplayTutorial, menu03 Start, menu05 Options", Slots());
 		Select("menu03", ScenarioState.DestinySelectionMenu);
 		Assert.True(Play.Model.IsMedium);
@@ -80,7 +68,7 @@ public class MainMenuTests
 	[Fact]
 	public void OptionsGoBackAndResetProgressAfterThreeSecondsKeepingPacks()
 	{
-		BootToMenu(Saved("{\"LaunchNumber\":4,\"PlayedAssistantEvents\":[\"CriticalPoint\"],\"Destinies\":{\"family\":9},\"Packs\":[\"destinies0\"]}"));
+		Play.ToMainMenu(Saved("{\"LaunchNumber\":4,\"PlayedAssistantEvents\":[\"CriticalPoint\"],\"Destinies\":{\"family\":9},\"Packs\":[\"destinies0\"]}"));
 		Play.Do("look menu05");
 		Assert.Equal("menu01 Back, menu03 ResetProgress", Slots());
 		Play.Do("look menu01");
@@ -104,15 +92,15 @@ public class MainMenuTests
 	[Fact]
 	public void DestinySelectionShowsLockedCubesAndStartsAnUnlockedOneAfterTheAssistant()
 	{
-		BootToMenu(Saved("{\"LaunchNumber\":1}"));
+		Play.ToMainMenu(Saved("{\"LaunchNumber\":1}"));
 		Select("menu03", ScenarioState.DestinySelectionMenu);
 		Select("menu01", ScenarioState.MainMenu);
 		Select("menu03", ScenarioState.DestinySelectionMenu);
 		Assert.Equal("menu01 Back, menu04 BuyPack", Slots());
 
 		var cubes = Enumerable.Range(1, 4).Select(i => GameObject.Find("destinty0" + i).GetComponent<DestinyButtonView>()).ToArray();
-		Assert.Equal(new[] { "Family", "Career", "Artist", "Traveller" }, cubes.Select(c => Field<OvertipView>(c, "_textOvertip").GetComponentInChildren<UnityEngine.UI.Text>().text));
-		Assert.Equal(new[] { false, false, true, true }, cubes.Select(c => Field<OvertipView>(c, "_imageOvertip").gameObject.activeSelf));
+		Assert.Equal(new[] { "Family", "Career", "Artist", "Traveller" }, cubes.Select(c => Play.Field<OvertipView>(c, "_textOvertip").GetComponentInChildren<UnityEngine.UI.Text>().text));
+		Assert.Equal(new[] { false, false, true, true }, cubes.Select(c => Play.Field<OvertipView>(c, "_imageOvertip").gameObject.activeSelf));
 		Assert.Equal(new[] { true, true, false, false }, cubes.Select(c => Targetable(c.name)));
 		Assert.Null(GameObject.Find("destinty05").GetComponent<DestinyButtonView>());
 
@@ -130,10 +118,9 @@ public class MainMenuTests
 	public void BuyPackFailsUnpaidAndUnlocksTheDestiniesWhenTheStorePays()
 	{
 		var folder = Saved("{\"LaunchNumber\":1}");
-		BootToMenu(folder);
+		Play.ToMainMenu(folder);
 		Select("menu03", ScenarioState.DestinySelectionMenu);
 		Analytics.Sent.Clear();
-		AkSoundEngine.Calls.Clear();
 		Play.Do("look menu04", "wait 1");
 		Assert.Equal(new[] { "PurchaseButtonClicked", "PurchaseStarted", "PurchaseEnded" }, Analytics.Sent.Select(e => e.Key));
 		Assert.Equal(0, Analytics.Sent[2].Value["value"]);
@@ -156,7 +143,7 @@ public class MainMenuTests
 		Assert.True(Targetable("destinty03") && Targetable("destinty04"));
 		Assert.Equal("menu01 Back", Slots());
 
-		BootToMenu(folder);
+		Play.ToMainMenu(folder);
 		Select("menu03", ScenarioState.DestinySelectionMenu);
 		Assert.True(Targetable("destinty04"));
 		Assert.Equal("menu01 Back", Slots());
@@ -166,13 +153,13 @@ public class MainMenuTests
 	public void ProgressSurvivesARestartAndAnUnreadableSaveStartsAfresh()
 	{
 		var folder = Play.NewDataFolder();
-		BootToMenu(folder);
+		Play.ToMainMenu(folder);
 		Select("menu03", ScenarioState.MetaStrategy);
-		BootToMenu(folder);
+		Play.ToMainMenu(folder);
 		Assert.Equal(2, Play.Model.PersistentModel.LaunchNumber);
 		Assert.Equal(DestinyStatus.Visited, Play.Model.PersistentModel.Destinies["school"]);
 
-		BootToMenu(Saved("{\"LaunchNumber\":"));
+		Play.ToMainMenu(Saved("{\"LaunchNumber\":"));
 		Assert.Contains("Warning unable to read persistent data", Play.Logs);
 		Assert.Equal(1, Play.Model.PersistentModel.LaunchNumber);
 		Assert.Empty(Play.Model.PersistentModel.Destinies);

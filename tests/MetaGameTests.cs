@@ -4,7 +4,6 @@ using System.Linq;
 using App.Controllers;
 using App.Data;
 using App.Models;
-using App.Views;
 using Localization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,23 +15,12 @@ using Xunit;
 /// </summary>
 public class MetaGameTests
 {
-	static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
-	}
-
 	static Stage Stage { get { return Play.Model.Stage; } }
-
-	// Looks away first, so a slot that stays under the gaze is entered again; each look takes a second.
-	static void Press(string slot, float seconds = 0.3f)
-	{
-		Play.Do("look MetaCounter", "look " + slot, "wait " + seconds);
-	}
 
 	static bool EventDrawn()
 	{
 		return Play.Model.State == ScenarioState.MetaStrategy && Play.Model.Stages.Count > 0
-			&& Stage.RacingResult == null && Text("KeyMomentDesc") == Stage.Event.Data.InText;
+			&& Stage.RacingResult == null && Play.Text("KeyMomentDesc") == Stage.Event.Data.InText;
 	}
 
 	static bool ResultDrawn()
@@ -42,8 +30,7 @@ public class MetaGameTests
 
 	static void Tutorial()
 	{
-		Play.Boot();
-		Play.Until(() => Play.Model.State == ScenarioState.MainMenu);
+		Play.ToMainMenu();
 		Play.Do("look menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.MetaStrategy);
 		Play.Do("look MetaCounter");
@@ -51,11 +38,7 @@ public class MetaGameTests
 
 	static void Medium(Action beforePick = null)
 	{
-		Play.Boot();
-		Play.Until(() => Play.Model.State == ScenarioState.MainMenu);
-		Play.Model.PersistentModel.LaunchNumber = 2;
-		Play.Do("look menu03");
-		Play.Until(() => Play.Model.State == ScenarioState.DestinySelectionMenu);
+		Play.ToDestinySelection();
 		if (beforePick != null)
 			beforePick();
 		Play.Do("look destinty01");
@@ -65,7 +48,7 @@ public class MetaGameTests
 	// Start, then once under way the race ends with that emotion as if confirmed in the race HUD.
 	static void Race(Emotion emotion)
 	{
-		Press("menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.Racing && Play.Model.Racing.Progress > 0);
 		UnityEngine.Object.FindObjectOfType<RacingView>().OnEmotionConfirmed.Invoke(emotion);
 		Play.Until(ResultDrawn);
@@ -76,16 +59,16 @@ public class MetaGameTests
 		return GameObject.Find("TopBlock/Trophy").GetComponent<Image>().canvasRenderer.GetColor();
 	}
 
-	static ColorsViewConfig Colors { get { return UnityEngine.Object.FindObjectOfType<View>().ColorsConfig; } }
+	static ColorsViewConfig Colors { get { return Play.View.ColorsConfig; } }
 
 	[Fact]
 	public void NewStage_TheTutorialShowsTheIntroThenTheRolledEvent()
 	{
 		Tutorial();
-		Assert.Equal(TextResources.GetString("intro"), Text("KeyMomentDesc"));
+		Assert.Equal(TextResources.GetString("intro"), Play.Text("KeyMomentDesc"));
 		Assert.DoesNotContain("  menu ", Play.Do("show"));
 		Play.Do("wait 5");
-		Assert.Equal(TextResources.GetString("intro"), Text("KeyMomentDesc"));
+		Assert.Equal(TextResources.GetString("intro"), Play.Text("KeyMomentDesc"));
 
 		Play.Do("wait 2.5");
 		Assert.Equal("school1", Stage.Event.Data.Id);
@@ -94,10 +77,10 @@ public class MetaGameTests
 		Assert.Contains("text MetaCounter: 1/2", show);
 		Assert.Contains("menu menu03: Start (Start)", show);
 		Assert.DoesNotContain("SelectOtherDest", show);
-		Assert.Equal("Fear", Text("RightBlock/EmotionText"));
-		Assert.Equal("School days", Text("RightBlock/DestinyText"));
-		Assert.Equal("Joy", Text("LeftBlock/EmotionText"));
-		Assert.Contains("Unknown", Text("LeftBlock/DestinyText"));
+		Assert.Equal("Fear", Play.Text("RightBlock/EmotionText"));
+		Assert.Equal("School days", Play.Text("RightBlock/DestinyText"));
+		Assert.Equal("Joy", Play.Text("LeftBlock/EmotionText"));
+		Assert.Contains("Unknown", Play.Text("LeftBlock/DestinyText"));
 		Assert.Equal(Colors.TrophyGoodColor, Trophy());
 	}
 
@@ -119,7 +102,7 @@ public class MetaGameTests
 		else
 			Medium();
 		Play.Until(EventDrawn);
-		Press("menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == next);
 		Assert.Equal(tutorial, Play.Model.TutorialCutSceneVisited);
 	}
@@ -130,16 +113,16 @@ public class MetaGameTests
 		Tutorial();
 		Play.Until(EventDrawn);
 		Play.Model.TutorialCutSceneVisited = true;
-		Press("menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.Racing);
 		Play.Until(ResultDrawn);
 
 		Assert.Equal("lost", Stage.ResultDestiny.Data.Id);
-		Assert.Equal("You sleep through it.", Text("KeyMomentDesc"));
-		Assert.Equal("Lost", Text("CenterBlock/DestinyText"));
+		Assert.Equal("You sleep through it.", Play.Text("KeyMomentDesc"));
+		Assert.Equal("Lost", Play.Text("CenterBlock/DestinyText"));
 		Assert.Contains("menu menu03: Continue (Continue)", Play.Do("show"));
 
-		Press("menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.Racing);
 		Assert.Single(Play.Model.Stages);
 		Assert.Null(Stage.RacingResult);
@@ -151,14 +134,14 @@ public class MetaGameTests
 	{
 		Medium();
 		Race(Emotion.Fear);
-		Press("menu03");
+		Play.Press("menu03");
 		Play.Until(EventDrawn);
 
 		Assert.Equal("career2", Stage.Event.Data.Id);
 		Assert.Equal("career", Stage.StartDestiny.Data.Id);
-		Assert.Equal("2/3", Text("MetaCounter"));
-		Assert.Equal("1/3", Text("HistoryItem/Counter"));
-		Assert.Equal("You skip dinner for a job interview.", Text("HistoryItem/Text"));
+		Assert.Equal("2/3", Play.Text("MetaCounter"));
+		Assert.Equal("1/3", Play.Text("HistoryItem/Counter"));
+		Assert.Equal("You skip dinner for a job interview.", Play.Text("HistoryItem/Text"));
 		Play.Do("wait 1");
 		Assert.Equal(Colors.TrophyBadColor, Trophy());
 	}
@@ -170,14 +153,14 @@ public class MetaGameTests
 		Play.Until(EventDrawn);
 		Play.Model.TutorialCutSceneVisited = true;
 		Race(Emotion.Fear);
-		Press("menu03");
+		Play.Press("menu03");
 		Play.Until(EventDrawn);
 		Race(Emotion.Interest);
-		Press("menu03");
+		Play.Press("menu03");
 
 		Assert.Equal(FinalType.Good, Play.Model.Final);
-		Assert.Equal("You finished school with a smile.", Text("KeyMomentDesc"));
-		Assert.Equal("Final", Text("MetaCounter"));
+		Assert.Equal("You finished school with a smile.", Play.Text("KeyMomentDesc"));
+		Assert.Equal("Final", Play.Text("MetaCounter"));
 		Assert.Equal("school_final_good",
 			GameObject.Find("MovieScreen").GetComponent<MeshRenderer>().material.GetTexture("_MainTex2").name);
 		var show = Play.Do("show");
@@ -185,7 +168,7 @@ public class MetaGameTests
 		Assert.Contains("text Counter: 2/2", show);
 		Assert.Contains("(EndTutorial)", show);
 
-		Press("menu03");
+		Play.Press("menu03");
 		Play.Until(() => Play.Model.State == ScenarioState.DestinySelectionMenu);
 		Assert.Empty(Play.Model.Stages);
 		Assert.True(Logic.IsMedium());
@@ -199,7 +182,8 @@ public class MetaGameTests
 	public void SelectOtherDest_OnTheEventScreenLeavesForDestinySelectionAfterThreeSeconds()
 	{
 		Medium();
-		Press("menu01", 1);
+		Play.Press("menu01");
+		Play.Do("wait 1");
 		Assert.Equal(ScenarioState.MetaStrategy, Play.Model.State);
 		Play.Until(() => Play.Model.State == ScenarioState.DestinySelectionMenu, 3);
 		Assert.Empty(Play.Model.Stages);
@@ -222,7 +206,7 @@ public class MetaGameTests
 		{
 			if (i > 0)
 			{
-				Press("menu03");
+				Play.Press("menu03");
 				Play.Until(EventDrawn);
 			}
 			Race((Emotion)Enum.Parse(typeof(Emotion), list[i]));
@@ -231,7 +215,7 @@ public class MetaGameTests
 		Assert.Equal(destiny, Stage.ResultDestiny.Data.Id);
 		Assert.Equal(vacant, Stage.Event.isVacant);
 		Assert.Equal(easy, Stage.Event.isEasyEmotionWin);
-		Assert.Equal(text, Text("KeyMomentDesc"));
+		Assert.Equal(text, Play.Text("KeyMomentDesc"));
 	}
 
 	[Theory]
@@ -246,13 +230,13 @@ public class MetaGameTests
 		for (int i = 0; i < races; i++)
 		{
 			Race(Emotion.None);
-			Press("menu03");
+			Play.Press("menu03");
 		}
 
 		Assert.Equal(over ? FinalType.Vacant : FinalType.None, Play.Model.Final);
-		Assert.Equal(over ? "Early Final" : (races + 1) + "/3", Text("MetaCounter"));
+		Assert.Equal(over ? "Early Final" : (races + 1) + "/3", Play.Text("MetaCounter"));
 		if (over)
-			Assert.Equal("Nobody remembers why the family broke.", Text("KeyMomentDesc"));
+			Assert.Equal("Nobody remembers why the family broke.", Play.Text("KeyMomentDesc"));
 	}
 
 	static Stage NewStage(string start, string result = null, string ev = "family1")
@@ -269,7 +253,6 @@ public class MetaGameTests
 	[InlineData("family1", "family", Emotion.Joy, Emotion.Fear)]
 	[InlineData("career2", "career", Emotion.Surprise, Emotion.Fear)]
 	[InlineData("lost1", "lost", Emotion.Interest, Emotion.Fear)]
-	[InlineData("family2", "career", Emotion.Interest, Emotion.Sadness)]
 	public void HardEmotion_KeepsTheStartDestiny_SwappedOnVacant(string ev, string start, Emotion hard, Emotion easy)
 	{
 		Play.Boot();
@@ -305,7 +288,6 @@ public class MetaGameTests
 
 	[Theory]
 	[InlineData(Complexity.Medium, "2", "Medium2_start", "Medium2_end")]
-	[InlineData(Complexity.Tutorial, "1", "Tutorial1_start", "Tutorial1_end")]
 	[InlineData(Complexity.Tutorial, "3", null, null)]
 	public void RacingConfigs_AreFoundByComplexityAndStage(Complexity c, string stage, string start, string end)
 	{

@@ -6,6 +6,7 @@ using App.Data;
 using App.Models;
 using Host;
 using UnityEngine;
+using UnityEngine.Analytics;
 using UnityStub;
 using Xunit;
 
@@ -32,7 +33,8 @@ public static class Play
 	}
 
 	/// <summary>
-	/// Starts the scene in the given data folder (a new one when null) and runs a second of frames.
+	/// Starts the scene in the given data folder (a new one when null), with the log, Wwise and analytics records
+	/// emptied, and runs a second of frames.
 	/// </summary>
 	public static void Boot(string scene = "loading", string dataFolder = null)
 	{
@@ -42,8 +44,36 @@ public static class Play
 		GvrController.IsTouching = false;
 		UnityEngine.Random.InitState(1);
 		Logs.Clear();
+		AkSoundEngine.Calls.Clear();
+		Analytics.Sent.Clear();
 		HostMain.Start(scene);
 		Do("wait 1");
+	}
+
+	public static void ToMainMenu(string dataFolder = null)
+	{
+		Boot(dataFolder: dataFolder);
+		Until(() => Model.State == ScenarioState.MainMenu);
+	}
+
+	/// <summary>
+	/// A later launch (Start leads to destiny selection, not the tutorial) brought to the destiny cubes.
+	/// </summary>
+	public static void ToDestinySelection()
+	{
+		ToMainMenu();
+		Model.PersistentModel.LaunchNumber = 2;
+		Do("look menu03");
+		Until(() => Model.State == ScenarioState.DestinySelectionMenu);
+	}
+
+	/// <summary>
+	/// Presses a bottom-menu slot of the meta screen, looking away first so a slot that stays under the gaze is
+	/// entered again; each look takes a second.
+	/// </summary>
+	public static void Press(string slot)
+	{
+		Do("look MetaCounter", "look " + slot);
 	}
 
 	public static string Do(params string[] lines)
@@ -57,6 +87,16 @@ public static class Play
 	static T Static<T>(string name)
 	{
 		return (T)typeof(ActiveComponent).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	}
+
+	public static T Field<T>(object o, string name)
+	{
+		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+
+	public static string Text(string path)
+	{
+		return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
 	}
 
 	public static Model Model { get { return Static<Model>("_model"); } }

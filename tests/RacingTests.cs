@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using App.Data;
 using R4;
@@ -19,11 +18,6 @@ public class RacingTests
 	static Transform Player { get { return GameObject.Find("Player").transform; } }
 	static App.Models.RacingModel Racing { get { return Play.Model.Racing; } }
 
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-	}
-
 	static bool Posted(string ev)
 	{
 		return AkSoundEngine.Calls.Contains("PostEvent " + ev);
@@ -38,35 +32,30 @@ public class RacingTests
 	// given up, once the HUD is in, through the HUD's confirm event.
 	static void Race(bool flyIn = true, Action setup = null)
 	{
-		Play.Boot();
-		AkSoundEngine.Calls.Clear();
-		Play.Until(() => InState(ScenarioState.MainMenu));
-		Play.Model.PersistentModel.LaunchNumber = 2;
-		Play.Do("look menu03");
-		Play.Until(() => InState(ScenarioState.DestinySelectionMenu));
+		Play.ToDestinySelection();
 		Play.Do("look destinty01");
 		if (!flyIn)
 		{
 			Play.Until(() => InState(ScenarioState.MetaStrategy) && Play.Do("show").Contains("(Start)"));
-			Play.Do("look MetaCounter", "look menu03");
+			Play.Press("menu03");
 			Play.Until(() => Posted("ReadyGamePassed"));
 			Play.Do("wait 0.5");
 			UnityEngine.Object.FindObjectOfType<RacingView>().OnEmotionConfirmed.Invoke(Emotion.None);
 			Play.Until(() => InState(ScenarioState.MetaStrategy) && Play.Do("show").Contains("(Continue)"));
-			Play.Do("look MetaCounter", "look menu03");
+			Play.Press("menu03");
 		}
 		Play.Until(() => InState(ScenarioState.MetaStrategy) && Play.Do("show").Contains("(Start)"));
 		if (setup != null)
 			setup();
 		AkSoundEngine.Calls.Clear();
-		Play.Do("look MetaCounter", "look menu03");
+		Play.Press("menu03");
 		Play.Until(() => InState(ScenarioState.Racing));
 	}
 
 	// The nearest target neuron that fits, those of the segments ahead first, then of the current one.
 	static RacingNode Find(Func<RacingNode, bool> fits)
 	{
-		int passed = Field<int>(Rc, "_segmentsPassed");
+		int passed = Play.Field<int>(Rc, "_segmentsPassed");
 		return UnityEngine.Object.FindObjectsOfType<RacingNode>().Where(n => n.GetComponent<AimTarget>().enabled && fits(n))
 			.OrderBy(n => passed - int.Parse(n.transform.root.name.Split('-')[1]) >= 0)
 			.ThenBy(n => (n.transform.position - Player.position).sqrMagnitude).FirstOrDefault();
@@ -112,11 +101,6 @@ public class RacingTests
 		}
 	}
 
-	static string Hud(string path)
-	{
-		return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
-	}
-
 	[Fact]
 	public void Job1_TheTrackIsBuiltFromTheStageConfigs_AndFlownAtTheirSpeed()
 	{
@@ -128,9 +112,9 @@ public class RacingTests
 		Assert.Equal("Finish", kinds.Last());
 		Assert.Single(kinds, "Cutscene");
 		Assert.InRange((Player.position - new Vector3(0, 2, 50)).magnitude, 0, 0.5f);
-		Assert.False(Field<bool>(Rc, "_racingStarted"));
+		Assert.False(Play.Field<bool>(Rc, "_racingStarted"));
 
-		Play.Until(() => Field<bool>(Rc, "_racingStarted"));
+		Play.Until(() => Play.Field<bool>(Rc, "_racingStarted"));
 		var from = Player.position;
 		Play.Do("wait 1");
 		Assert.Equal(Rc.RacingConfigA.Speed * Pipe.SegmentLength, (Player.position - from).magnitude, 0);
@@ -148,7 +132,7 @@ public class RacingTests
 		Play.Do("wait 0.4");
 		Assert.Null(GameObject.Find("ReadyGameCollider"));
 		Assert.Equal(1, hud.transform.localScale.x);
-		Assert.Equal(Field<float>(hud, "_originalY"), hud.transform.localPosition.y);
+		Assert.Equal(Play.Field<float>(hud, "_originalY"), hud.transform.localPosition.y);
 	}
 
 	[Fact]
@@ -167,7 +151,7 @@ public class RacingTests
 		var simple = Look(n => n.Type == RacingNode.SpecialType.Simple && n.Transmitter == Transmitter.Serotonin);
 		Assert.Equal(Transmitter.Serotonin, taken[simple]);
 		Assert.Equal(left - 1, Racing.SerotoninLeft);
-		Assert.Equal((left - 1).ToString(), Hud("RacingEmotionsLeft/S/Text"));
+		Assert.Equal((left - 1).ToString(), Play.Text("RacingEmotionsLeft/S/Text"));
 
 		var funky = Find(n => n.Type == RacingNode.SpecialType.Funky);
 		var shown = Color.clear;
@@ -193,8 +177,8 @@ public class RacingTests
 
 		Look(n => n.Transmitter == Transmitter.Dropper);
 		Assert.InRange(Racing.Droppers, 1, 2);
-		Assert.Equal(Racing.Droppers + "/3", Hud("Dropper/Text"));
-		Assert.Equal(Mathf.RoundToInt(Racing.Progress * 100) + "%", Hud("RacingProgress/Text"));
+		Assert.Equal(Racing.Droppers + "/3", Play.Text("Dropper/Text"));
+		Assert.Equal(Mathf.RoundToInt(Racing.Progress * 100) + "%", Play.Text("RacingProgress/Text"));
 	}
 
 	[Fact]
@@ -210,14 +194,14 @@ public class RacingTests
 		Collect(() => Racing.IsEasyCollected);
 		Assert.Equal(new[] { Racing.EasyEmotion + " " + aim(hard.Serotonin) + aim(hard.Dopamine) + aim(hard.Noradrenaline) }, collected);
 		Assert.True(Posted("EasyEmotionCollected"));
-		Assert.Equal("Confirm\n" + Racing.EasyEmotion, Hud("RacingEmotionsLeft/EndRacingButton/Text"));
+		Assert.Equal("Confirm\n" + Racing.EasyEmotion, Play.Text("RacingEmotionsLeft/EndRacingButton/Text"));
 		Play.Do("wait 0.7");
 		Assert.Equal(0, GameObject.Find("RacingEmotionsRight").transform.localPosition.y, 1);
 
 		Collect(() => Racing.IsHardCollected);
 		Assert.Equal(Racing.HardEmotion + " 000", collected.Last());
 		Assert.True(Posted("HardEmotionCollected"));
-		Assert.Equal("Confirm\n" + Racing.HardEmotion, Hud("RacingEmotionsRight/EndRacingButton/Text"));
+		Assert.Equal("Confirm\n" + Racing.HardEmotion, Play.Text("RacingEmotionsRight/EndRacingButton/Text"));
 	}
 
 	// Track end: no emotion (the segments entered match the list); Confirm: a 3 s gaze on the collected easy emotion's
@@ -230,7 +214,7 @@ public class RacingTests
 	{
 		Race();
 		int passed = -1, segments = Rc.SegmentList.Count;
-		Rc.TrackFinishedEvent.AddListener(() => passed = Field<int>(Rc, "_segmentsPassed"));
+		Rc.TrackFinishedEvent.AddListener(() => passed = Play.Field<int>(Rc, "_segmentsPassed"));
 		var progress = new List<float>();
 		Play.Model.RacingProgressUpdated.AddListener(() => progress.Add(Racing.Progress));
 		if (end == "confirm")

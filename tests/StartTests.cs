@@ -2,15 +2,14 @@ using App.Data;
 using Xunit;
 
 /// <summary>
-/// The game boots through Program, the engine stand-in and the scene stand-ins to the main menu.
+/// Issue 3: the game boots through Program, the engine stand-in and the scene stand-ins to the main menu.
 /// </summary>
 public class StartTests
 {
 	[Fact]
 	public void BootsToTheMainMenuWithLabelsFromStaticData()
 	{
-		Play.Boot();
-		Play.Until(() => Play.Model.State == ScenarioState.MainMenu);
+		Play.ToMainMenu();
 
 		var show = Play.Do("show");
 		Assert.Contains("scene: meta, state: MainMenu", show);

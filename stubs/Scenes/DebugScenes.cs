@@ -5,17 +5,15 @@ using System.Reflection;
 using App.Controllers;
 using App.Data;
 using GraphTest;
-using Unity.Components.Scene;
 using UnityEngine;
 using UnityEngine.UI;
+using static UnityStub.StandIns;
 using Text = UnityEngine.UI.Text;
 
 namespace UnityStub
 {
 	public static class DebugScenes
 	{
-		const int Gaze = 10;
-
 		public static void Register()
 		{
 			Scenes.Register("debugstarter", DebugStarterScene);
@@ -32,37 +30,6 @@ namespace UnityStub
 			Scenes.Register("editortools", EditorToolsScene);
 		}
 
-		static GameObject N(GameObject parent, string name, float x, float y, float z, params System.Type[] components)
-		{
-			var go = new GameObject(name, components);
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			go.transform.localPosition = new Vector3(x, y, z);
-			return go;
-		}
-
-		static GameObject Ui(GameObject parent, string name, float x, float y, float z, params System.Type[] components)
-		{
-			var go = N(parent, name, x, y, z, typeof(RectTransform));
-			foreach (var t in components)
-				go.AddComponent(t);
-			return go;
-		}
-
-		static GameObject Primitive(string name, PrimitiveType type, float x, float y, float z)
-		{
-			var go = GameObject.CreatePrimitive(type);
-			go.name = name;
-			go.transform.position = new Vector3(x, y, z);
-			return go;
-		}
-
-		static GameObject Renderer(GameObject go)
-		{
-			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-			return go;
-		}
-
 		static GameObject Head()
 		{
 			return N(null, "Head", 0, 0, 0, typeof(Camera));
@@ -74,12 +41,9 @@ namespace UnityStub
 		{
 			var head = N(N(null, "Player", 0, 0, 0), "CenterEyeAnchor", 0, 0, 0, typeof(Camera));
 			head.AddComponent<AimWatcher>().Mask = 1 << Gaze;
-			var reticle = Renderer(N(head, "Reticle", 0, 0, 1));
-			Renderer(N(reticle, "progress", 0, 0, 0));
-			Renderer(N(reticle, "brush", 0, 0, 0));
-			reticle.AddComponent<Reticle>();
+			AddReticle(head);
 			N(null, "VRSwitcher", 0, 0, 0, typeof(VRSwitcher));
-			N(null, "PlayerAnchor", 0, 0, -2).AddComponent<SceneAnchor>().Target = "Player";
+			PlayerAnchor(-2);
 			var cube = Primitive("cube", PrimitiveType.Cube, 0, 0, 5);
 			cube.layer = Gaze;
 			cube.AddComponent<AimTarget>();
@@ -97,7 +61,7 @@ namespace UnityStub
 		// with no stages played, which is the debug race of RacingTest.
 		static void RacingTestScene()
 		{
-			Scenes.s_List[Scenes.IndexOf("racing")].Value();
+			RacingScene.Racing();
 			N(null, "DebugLoader", 0, 0, 0, typeof(DebugLoader), typeof(RacingStatePlay));
 		}
 
@@ -152,7 +116,7 @@ namespace UnityStub
 			Ui(canvas, "TextProt", 0, 0, 0, typeof(Text));
 			Ui(canvas, "Result", 0, 0, 0, typeof(Text));
 			var trail = N(Primitive("mediator", PrimitiveType.Sphere, 0, 0, 50), "trail", 0, 0, 0).AddComponent<TrailRenderer>();
-			trail.sharedMaterial = new Material(Shader.Find("Standard"));
+			trail.sharedMaterial = Mat("trail");
 			var s = Neuron("s", -4, 2, Transmitter.Serotonin, 5);
 			var d = Neuron("d", -4, 0, Transmitter.Dopamine, 4);
 			var n = Neuron("n", -4, -2, Transmitter.Noradrenaline, 3);

@@ -6,19 +6,18 @@ using App.Data;
 using App.Views;
 using UnityEngine;
 using UnityEngine.UI;
+using static UnityStub.StandIns;
 using Text = UnityEngine.UI.Text;
 
 namespace UnityStub
 {
 	public static class GameScenes
 	{
-		const int IgnoreRaycast = 2, Targets = 8, Gaze = 10;
+		const int IgnoreRaycast = 2, Targets = 8;
 		static readonly Type Txt = typeof(Text), Img = typeof(Image), Raw = typeof(RawImage);
 
-		public static void Register()
+		internal static void RegisterResources()
 		{
-			Scenes.Register("loading", Loading);
-			Scenes.Register("meta", Meta);
 			Assets.Resource("ColorSet", ColorSetPrefab);
 			Assets.Resource("ColorsConfig", ColorsConfigPrefab);
 			Assets.Resource("Fx/FXHit", () => FxPrefab("FXHit"));
@@ -26,194 +25,137 @@ namespace UnityStub
 			Assets.Resource("DestinyButtons/pulsar", PulsarPrefab);
 		}
 
-		public static void RegisterLate()
-		{
-			Scenes.Register("tutorial", Tutorial);
-		}
-
-		static GameObject N(Transform parent, string name, float x, float y, float z, params Type[] components)
-		{
-			var go = new GameObject(name, components);
-			if (parent != null)
-				go.transform.SetParent(parent, false);
-			go.transform.localPosition = new Vector3(x, y, z);
-			return go;
-		}
-
-		// A UI element: a RectTransform object with the given components.
-		static Transform U(Transform parent, string name, float x, float y, float z, params Type[] components)
-		{
-			var types = new List<Type> { typeof(RectTransform) };
-			types.AddRange(components);
-			return N(parent, name, x, y, z, types.ToArray()).transform;
-		}
-
 		// A gaze target: a box collider of that size on the Gaze layer.
-		static Transform Gazed(Transform t, float size)
+		static GameObject Gazed(GameObject go, float size)
 		{
-			t.gameObject.layer = Gaze;
-			t.gameObject.AddComponent<BoxCollider>().size = Vector3.one * size;
-			return t;
-		}
-
-		static Material Mat(string name)
-		{
-			return new Material(Shader.Find("Standard")) { name = name };
-		}
-
-		static MeshRenderer Renderer(GameObject go, string material)
-		{
-			var mr = go.AddComponent<MeshRenderer>();
-			mr.sharedMaterial = Mat(material);
-			return mr;
+			go.layer = Gaze;
+			go.AddComponent<BoxCollider>().size = Vector3.one * size;
+			return go;
 		}
 
 		static void Cube(string name, float x, float y, float z, float size, string material)
 		{
-			var go = GameObject.CreatePrimitive(PrimitiveType.Cube);
-			go.name = name;
+			var go = Primitive(name, PrimitiveType.Cube, x, y, z);
 			go.layer = Gaze;
-			go.transform.position = new Vector3(x, y, z);
 			go.transform.localScale = Vector3.one * size;
 			go.GetComponent<MeshRenderer>().sharedMaterial = Mat(material);
 		}
 
-		// After each load the persistent Player is placed at this scene's origin (Controller attaches the anchors).
-		static void PlayerAnchor()
-		{
-			N(null, "PlayerAnchor", 0, 0, 0).AddComponent<Unity.Components.Scene.SceneAnchor>().Target = "Player";
-		}
-
-		// The reticle needs its renderer and the children "progress" and "brush" before its Awake runs.
-		static void Reticle(Transform parent)
-		{
-			var r = N(parent, "Reticle", 0, 0, 1);
-			Renderer(r, "reticle");
-			Renderer(N(r.transform, "progress", 0, 0, 0), "reticle_progress");
-			Renderer(N(r.transform, "brush", 0, 0, 0), "reticle_brush");
-			r.AddComponent<Reticle>();
-		}
-
-		static void Loading()
+		internal static void Loading()
 		{
 			var player = N(null, "Player", 0, 0, 0, typeof(SphereCollider));
 			player.layer = IgnoreRaycast;
-			var p = player.transform;
-			var head = N(p, "CenterEyeAnchor", 0, 0, 0, typeof(Camera)).transform;
-			head.gameObject.AddComponent<AimWatcher>().Mask = 1 << 0 | 1 << Targets | 1 << Gaze;
+			var head = N(player, "CenterEyeAnchor", 0, 0, 0, typeof(Camera));
+			head.AddComponent<AimWatcher>().Mask = 1 << 0 | 1 << Targets | 1 << Gaze;
 			N(head, "LeftEyeAnchor", -0.032f, 0, 0, typeof(Camera));
 			N(head, "RightEyeAnchor", 0.032f, 0, 0, typeof(Camera));
-			Reticle(head);
-			var helmet = Renderer(N(head, "HelmetGeo", 0, 0, 0), "helmet");
+			AddReticle(head);
+			var helmet = Renderer(N(head, "HelmetGeo", 0, 0, 0), Mat("helmet"));
 			helmet.enabled = false; // shown after the first black screen (View.FirstBlackScreenObjects)
-			U(head, "HelmetUI", 0, 0, 1, typeof(Canvas));
-			var subtitles = U(U(head, "CameraUI", 0, 0, 1, typeof(Canvas)), "SubtitlesView", 0, -0.3f, 0);
-			U(subtitles, "SubtitlesText", 0, 0, 0, Txt);
+			Ui(head, "HelmetUI", 0, 0, 1, typeof(Canvas));
+			var subtitles = Ui(Ui(head, "CameraUI", 0, 0, 1, typeof(Canvas)), "SubtitlesView", 0, -0.3f, 0);
+			Ui(subtitles, "SubtitlesText", 0, 0, 0, Txt);
 
-			var hand = N(N(p, "HandControllerAnchor", 0.25f, -0.5f, 0.2f).transform, "Hand", 0, 0, 0.1f).transform;
-			Reticle(hand);
-			N(N(hand, "TouchPoint", 0, 0, 1).transform, "Brush", 0, 0, 0, typeof(TrailRenderer));
-			Renderer(N(hand, "Ray", 0, 0, 0), "ray");
-			Renderer(N(p, "Brain", 0, 1.5f, 6), "brain");
+			var hand = N(N(player, "HandControllerAnchor", 0.25f, -0.5f, 0.2f), "Hand", 0, 0, 0.1f);
+			AddReticle(hand);
+			N(N(hand, "TouchPoint", 0, 0, 1), "Brush", 0, 0, 0, typeof(TrailRenderer));
+			Renderer(N(hand, "Ray", 0, 0, 0), Mat("ray"));
+			Renderer(N(player, "Brain", 0, 1.5f, 6), Mat("brain"));
 
 			// The world UI hangs off the player so it survives scene loads; distances are metres from the head.
-			var ui = U(p, "ScreenUI", 0, 0, 0, typeof(Canvas));
+			var ui = Ui(player, "ScreenUI", 0, 0, 0, typeof(Canvas));
 			ui.GetComponent<Canvas>().enabled = false;
 			foreach (var name in new[] { "Overtip", "TextOvertip", "ImageOvertip" })
 			{
-				var o = U(ui, name, 0, 0, 2);
-				U(o, "Text", 0, 0, 0, Txt);
-				U(o, "Image", 0, 0.2f, 0, Img);
+				var o = Ui(ui, name, 0, 0, 2);
+				Ui(o, "Text", 0, 0, 0, Txt);
+				Ui(o, "Image", 0, 0.2f, 0, Img);
 			}
-			var trophy = U(ui, "TrophyOvertip", 0, 0, 2);
+			var trophy = Ui(ui, "TrophyOvertip", 0, 0, 2);
 			foreach (var name in new[] { "Good", "Bad", "Vacant" })
-				U(trophy, name, 0, 0, 0, Img);
+				Ui(trophy, name, 0, 0, 0, Img);
 
-			U(ui, "MainMenu", 0, 0, 4);
-			U(ui, "OptionsMenu", 0, 0, 4);
-			U(ui, "DestinySelectionScreen", 0, 0, 4);
-			U(ui, "ImportantMessage", 0, 3, 8, Txt);
+			Ui(ui, "MainMenu", 0, 0, 4);
+			Ui(ui, "OptionsMenu", 0, 0, 4);
+			Ui(ui, "DestinySelectionScreen", 0, 0, 4);
+			Ui(ui, "ImportantMessage", 0, 3, 8, Txt);
 
-			var meta = U(ui, "MetaGameScreen", 0, 0, 0);
-			var item = U(U(meta, "History", 0, 0, 0), "HistoryItem", 0, -1.5f, 4, Raw);
-			U(item, "Counter", 0, 0.4f, 0, Txt);
-			U(item, "Text", 0, -0.4f, 0, Txt);
-			U(meta, "MetaCounter", 0, 4, 9, Txt);
-			U(meta, "KeyMomentDesc", 0, -2, 9, Txt);
-			var brief = U(meta, "RacingBriefSceen", 0, 2.5f, 4);
-			var top = U(brief, "TopBlock", 0, 1, 0);
-			U(top, "DestinyText", 0, 0, 0, Txt);
-			U(top, "DestinyTextBack", 0, 0, 0.01f, Txt);
-			U(top, "Trophy", 1, 0, 0, Img, typeof(Animator));
-			U(brief, "Back", 0, 0, 0.1f);
+			var meta = Ui(ui, "MetaGameScreen", 0, 0, 0);
+			var item = Ui(Ui(meta, "History", 0, 0, 0), "HistoryItem", 0, -1.5f, 4, Raw);
+			Ui(item, "Counter", 0, 0.4f, 0, Txt);
+			Ui(item, "Text", 0, -0.4f, 0, Txt);
+			Ui(meta, "MetaCounter", 0, 4, 9, Txt);
+			Ui(meta, "KeyMomentDesc", 0, -2, 9, Txt);
+			var brief = Ui(meta, "RacingBriefSceen", 0, 2.5f, 4);
+			var top = Ui(brief, "TopBlock", 0, 1, 0);
+			Ui(top, "DestinyText", 0, 0, 0, Txt);
+			Ui(top, "DestinyTextBack", 0, 0, 0.01f, Txt);
+			Ui(top, "Trophy", 1, 0, 0, Img, typeof(Animator));
+			Ui(brief, "Back", 0, 0, 0.1f);
 			foreach (var block in new[] { "LeftBlock", "CenterBlock", "RightBlock" })
 			{
-				var b = U(brief, block, block == "LeftBlock" ? -2 : block == "RightBlock" ? 2 : 0, 0, 0);
-				Gazed(U(b, "EmotionIcon", 0, 0, 0, Img), 0.5f);
-				U(b, "EmotionText", 0, -0.4f, 0, Txt);
-				U(b, "DestinyText", 0, -0.7f, 0, Txt);
-				U(b, "EventPreviewPicture", 0, 1.2f, 0, Raw);
+				var b = Ui(brief, block, block == "LeftBlock" ? -2 : block == "RightBlock" ? 2 : 0, 0, 0);
+				Gazed(Ui(b, "EmotionIcon", 0, 0, 0, Img), 0.5f);
+				Ui(b, "EmotionText", 0, -0.4f, 0, Txt);
+				Ui(b, "DestinyText", 0, -0.7f, 0, Txt);
+				Ui(b, "EventPreviewPicture", 0, 1.2f, 0, Raw);
 			}
 
-			var racing = U(ui, "RacingEmotions", 0, -0.8f, 2.5f);
+			var racing = Ui(ui, "RacingEmotions", 0, -0.8f, 2.5f);
 			foreach (var side in new[] { "RacingEmotionsLeft", "RacingEmotionsRight" })
 			{
-				var v = U(racing, side, side.EndsWith("Left") ? -0.8f : 0.8f, 0, 0);
-				var end = U(v, "EndRacingButton", 0, -0.35f, 0);
-				U(end, "Text", 0, 0.15f, 0, Txt);
-				Gazed(U(end, "Button", 0, 0, 0), 0.3f);
-				var w = U(v, "EmotionWidget", 0, 0.2f, 0);
-				U(w, "Fx", 0, 0, 0.01f, Img);
-				Gazed(U(w, "Emotion", 0, 0, 0, Img), 0.3f);
-				U(w, "EventPreviewPicture", 0, 0.8f, 0, Raw);
-				U(w, "EmotionText", 0, -0.2f, 0, Txt);
-				U(w, "DestinyText", 0, 0.2f, 0, Txt);
-				U(v, "DisableOverlay", 0, 0, -0.01f);
+				var v = Ui(racing, side, side.EndsWith("Left") ? -0.8f : 0.8f, 0, 0);
+				var end = Ui(v, "EndRacingButton", 0, -0.35f, 0);
+				Ui(end, "Text", 0, 0.15f, 0, Txt);
+				Gazed(Ui(end, "Button", 0, 0, 0), 0.3f);
+				var w = Ui(v, "EmotionWidget", 0, 0.2f, 0);
+				Ui(w, "Fx", 0, 0, 0.01f, Img);
+				Gazed(Ui(w, "Emotion", 0, 0, 0, Img), 0.3f);
+				Ui(w, "EventPreviewPicture", 0, 0.8f, 0, Raw);
+				Ui(w, "EmotionText", 0, -0.2f, 0, Txt);
+				Ui(w, "DestinyText", 0, 0.2f, 0, Txt);
+				Ui(v, "DisableOverlay", 0, 0, -0.01f);
 				foreach (var t in new[] { "D", "S", "N" })
 				{
-					var g = U(v, t, t == "D" ? -0.25f : t == "S" ? 0 : 0.25f, 0.5f, 0);
-					U(g, "Text", 0, 0, 0, Txt);
-					U(g, "Check", 0, 0, 0, Img);
+					var g = Ui(v, t, t == "D" ? -0.25f : t == "S" ? 0 : 0.25f, 0.5f, 0);
+					Ui(g, "Text", 0, 0, 0, Txt);
+					Ui(g, "Check", 0, 0, 0, Img);
 				}
 			}
-			var progress = U(racing, "RacingProgress", -0.5f, 1.8f, 0.5f, Img);
-			((RectTransform)progress).sizeDelta = new Vector2(1, 0.05f);
-			U(progress, "Text", 0, 0.1f, 0, Txt);
-			U(progress, "CriticalPointImage", 0, 0, 0, Img);
-			U(U(racing, "Dropper", 1, 1.8f, 0.5f), "Text", 0, 0, 0, Txt);
+			var progress = Ui(racing, "RacingProgress", -0.5f, 1.8f, 0.5f, Img);
+			progress.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.05f);
+			Ui(progress, "Text", 0, 0.1f, 0, Txt);
+			Ui(progress, "CriticalPointImage", 0, 0, 0, Img);
+			Ui(Ui(racing, "Dropper", 1, 1.8f, 0.5f), "Text", 0, 0, 0, Txt);
 
-			var pause = U(ui, "PauseMenu", 0, 0, 3);
-			Gazed(U(pause, "ResumeButton", -0.8f, 0, 0), 0.5f);
-			Gazed(U(pause, "RestartButton", 0, 0, 0), 0.5f);
-			Gazed(U(pause, "ExitButton", 0.8f, 0, 0), 0.5f);
+			var pause = Ui(ui, "PauseMenu", 0, 0, 3);
+			Gazed(Ui(pause, "ResumeButton", -0.8f, 0, 0), 0.5f);
+			Gazed(Ui(pause, "RestartButton", 0, 0, 0), 0.5f);
+			Gazed(Ui(pause, "ExitButton", 0.8f, 0, 0), 0.5f);
 
 			var program = N(null, "Program", 0, 0, 0);
-			var view = program.AddComponent<View>();
-			view.ViewRoots = new[] { ui.gameObject };
-			view.FirstBlackScreenObjects = new[] { helmet };
-			view.Sound3DPrototype = Assets.Prefab("Sound3D");
-			view.Sound3DPrototype.AddComponent<AudioSource>();
+			program.AddComponent<View>().FirstBlackScreenObjects = new[] { helmet };
 			program.AddComponent<Program>();
 			N(null, "IAPUtil", 0, 0, 0);
 		}
 
 		// The bottom menu row 5 m ahead just below eye level; the destiny cubes higher and farther, so sight lines don't cross.
-		static void Meta()
+		internal static void Meta()
 		{
 			PlayerAnchor();
 			for (int i = 1; i <= 5; i++)
 				Cube("menu0" + i, (i - 3) * 1.2f, -0.6f, 5, 0.5f, "menu");
 			for (int i = 1; i <= 8; i++)
 				Cube("destinty0" + i, (i - 4.5f) * 1.4f, 1.5f, 8, 0.7f, "destiny");
-			var screen = N(N(null, "MovieScreenHolder", 0, 5, 14).transform, "MovieScreen", 0, 0, 0);
+			var screen = N(N(null, "MovieScreenHolder", 0, 5, 14), "MovieScreen", 0, 0, 0);
 			screen.transform.localScale = new Vector3(8, 4.5f, 1);
-			Renderer(screen, "movie");
+			Renderer(screen, Mat("movie"));
 			// A wall to the left the hand controller draws on while the gaze rests on it.
-			Gazed(N(null, "BrushCanvas", -6, 1, 3).transform, 2).gameObject.AddComponent<AimBrushCanvas>();
+			Gazed(N(null, "BrushCanvas", -6, 1, 3), 2).AddComponent<AimBrushCanvas>();
 		}
 
 		// The cut scene's timeline: the proxy's Animator raises the ANIMATOR_* events over 24 s.
-		static void Tutorial()
+		internal static void Tutorial()
 		{
 			PlayerAnchor();
 			N(null, "geo1", 0, 0, 10, typeof(Animator));
@@ -279,20 +221,13 @@ namespace UnityStub
 
 		static UnityEngine.Object FxPrefab(string name)
 		{
-			var go = Assets.Prefab(name);
-			go.AddComponent<ParticleSystem>();
-			go.AddComponent<ParticleDestroyer>();
-			return go;
+			return Prefab(name, typeof(ParticleSystem), typeof(ParticleDestroyer));
 		}
 
 		static UnityEngine.Object PulsarPrefab()
 		{
 			var go = Assets.Prefab("pulsar");
-			var pulsar = go.AddComponent<Pulsar>();
-			pulsar.MinDelay = 0.5f;
-			pulsar.MaxDelay = 2;
-			pulsar.MinSpeed = 0.5f;
-			pulsar.MaxSpeed = 1.5f;
+			AddPulsar(go);
 			return go;
 		}
 	}

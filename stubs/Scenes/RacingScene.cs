@@ -4,40 +4,14 @@
 using System.Collections.Generic;
 using App.Data;
 using R4;
-using Unity.Components.Scene;
 using UnityEngine;
+using static UnityStub.StandIns;
 
 namespace UnityStub
 {
 	public static class RacingScene
 	{
 		const int ActiveNodes = 28, PassiveNodes = 12;
-
-		public static void Register()
-		{
-			Scenes.Register("racing", Racing);
-		}
-
-		static Material Mat(string name)
-		{
-			return new Material(Shader.Find("Standard")) { name = name };
-		}
-
-		static GameObject N(GameObject parent, string name, float x, float y, float z)
-		{
-			var go = new GameObject(name);
-			if (parent != null)
-				go.transform.SetParent(parent.transform, false);
-			go.transform.localPosition = new Vector3(x, y, z);
-			return go;
-		}
-
-		static MeshRenderer Renderer(GameObject go, Material mat)
-		{
-			var mr = go.AddComponent<MeshRenderer>();
-			mr.sharedMaterial = mat;
-			return mr;
-		}
 
 		// A tetrahedron of about 2 units: every neuron, passive or target, is one.
 		static Mesh Blob()
@@ -54,13 +28,7 @@ namespace UnityStub
 		{
 			var root = Assets.Prefab(name);
 			if (pulsar)
-			{
-				var p = root.AddComponent<Pulsar>();
-				p.MinDelay = 0.5f;
-				p.MaxDelay = 2;
-				p.MinSpeed = 0.5f;
-				p.MaxSpeed = 1.5f;
-			}
+				AddPulsar(root);
 			for (int i = 0; i < ActiveNodes + PassiveNodes; i++)
 			{
 				float a = i * 2.4f, r = 10 + i % 5 * 5;
@@ -72,12 +40,10 @@ namespace UnityStub
 			return root;
 		}
 
-		static GameObject Prefab(string name, params System.Type[] components)
+		// Child 0 "path" of a flight prefab: a mesh whose vertices are the flight's points.
+		static void FlightPath(GameObject prefab, string mesh, Vector3[] points)
 		{
-			var go = Assets.Prefab(name);
-			foreach (var t in components)
-				go.AddComponent(t);
-			return go;
+			N(prefab, "path", 0, 0, 0).AddComponent<MeshFilter>().sharedMesh = new Mesh { name = mesh, vertices = points };
 		}
 
 		// A trigger plane across the flight path, "FXTrigger" or "EnvTrigger".
@@ -90,10 +56,10 @@ namespace UnityStub
 			go.AddComponent<ColliderScript>();
 		}
 
-		static void Racing()
+		internal static void Racing()
 		{
 			// The persistent Player is put back here (origin, facing +Z) after each load of this scene.
-			N(null, "PlayerAnchor", 0, 0, 0).AddComponent<SceneAnchor>().Target = "Player";
+			PlayerAnchor();
 			// The light the lighting presets tint (ColorSet takes the first Light found).
 			N(null, "Directional Light", 0, 10, 0).AddComponent<Light>();
 
@@ -112,12 +78,10 @@ namespace UnityStub
 			pipe.Flipzy = false;
 			// The in-track cut scene: child 0 holds its path, 120 units along +Z swinging 15 units aside and back.
 			var cut = Assets.Prefab("cutscene_track");
-			var cutPath = new Mesh { name = "cutscene_path" };
 			var cutPoints = new Vector3[13];
 			for (int i = 0; i < cutPoints.Length; i++)
 				cutPoints[i] = new Vector3(Mathf.Sin(i * Mathf.PI / 12) * 15, 0, i * 10);
-			cutPath.vertices = cutPoints;
-			N(cut, "path", 0, 0, 0).AddComponent<MeshFilter>().sharedMesh = cutPath;
+			FlightPath(cut, "cutscene_path", cutPoints);
 			Renderer(N(cut, "tunnel", 0, 0, 60), Mat("cutscene"));
 			pipe.CutsceneTracks.Add(cut);
 
@@ -146,12 +110,10 @@ namespace UnityStub
 
 			// Flight into the picture: the path after the marker, 60 units on along +Z, is child 0 of the pre-segment.
 			rc.PreSegmentCutsceneObj = Assets.Prefab("pre_segment");
-			var path = new Mesh { name = "pre_segment_path" };
 			var points = new Vector3[7];
 			for (int i = 0; i < points.Length; i++)
 				points[i] = new Vector3(0, 0, i * 10);
-			path.vertices = points;
-			N(rc.PreSegmentCutsceneObj, "path", 0, 0, 0).AddComponent<MeshFilter>().sharedMesh = path;
+			FlightPath(rc.PreSegmentCutsceneObj, "pre_segment_path", points);
 			rc.PreSegmentCutsceneScreenObj = Prefab("pre_screen");
 			rc.PreSegmentCutsceneScreenObj.transform.position = new Vector3(0, 0, 120);
 			Renderer(rc.PreSegmentCutsceneScreenObj, Mat("pre_screen"));

@@ -7,16 +7,14 @@ public class GvrViewer
     static GvrViewer s_Instance;
     public static GvrViewer Instance { get { return s_Instance ?? (s_Instance = new GvrViewer()); } }
 
-    bool m_Tilted, m_Triggered;
-    readonly GvrPulse m_Tilt = new GvrPulse(), m_Tap = new GvrPulse();
+    readonly GvrPulse m_Tap = new GvrPulse();
 
-    public bool Tilted { get { return m_Tilted || m_Tilt.Down; } set { m_Tilted = value; } }
-    public bool Triggered { get { return m_Triggered || m_Tap.Down; } set { m_Triggered = value; } }
+    // The host has no tilt gesture.
+    public bool Tilted { get { return false; } }
+    public bool Triggered { get { return m_Tap.Down; } }
 
-    // Stand-in extras: a viewer-button tap / a tilt seen during the next frame only, and the number of Recenter calls.
+    // Stand-in extra: a viewer-button tap seen during the next frame only.
     public void Tap() { m_Tap.Fire(); }
-    public void Tilt() { m_Tilt.Fire(); }
-    public int RecenterCount { get; private set; }
 
     // The device's recentre: the head's yaw (the main camera's local rotation) goes back to straight ahead.
     public void Recenter()
@@ -24,7 +22,6 @@ public class GvrViewer
         Console.WriteLine("[Gvr] Recenter");
         var cam = Camera.main;
         if (cam != null) cam.transform.localRotation = Quaternion.identity;
-        RecenterCount++;
     }
 }
 
@@ -72,11 +69,9 @@ namespace Gvr.Internal
 
         public Vector3 Position { get; protected set; }
         public Quaternion Orientation { get; protected set; } = Quaternion.identity;
-        public Matrix4x4 Matrix { get; protected set; } = Matrix4x4.identity;
 
         protected void Set(Matrix4x4 matrix)
         {
-            Matrix = matrix;
             Position = matrix.GetColumn(3);
             Orientation = Quaternion.LookRotation(matrix.GetColumn(2), matrix.GetColumn(1));
         }

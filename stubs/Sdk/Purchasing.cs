@@ -6,11 +6,11 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+    public enum FakeStoreUIMode { Default }
 
     public interface IStoreListener
     {
@@ -34,8 +34,7 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public ProductType type { get; private set; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
     }
 
     public class ProductMetadata
@@ -76,8 +75,7 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule : IPurchasingModule
     {
-        static StandardPurchasingModule s_Instance;
-        public static StandardPurchasingModule Instance() { return s_Instance ?? (s_Instance = new StandardPurchasingModule()); }
+        public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
         public FakeStoreUIMode useFakeStoreUIMode { get; set; }
     }
 
@@ -98,7 +96,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            m_Products.Add(new ProductDefinition(id, type));
+            m_Products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -138,9 +136,7 @@ namespace UnityEngine.Purchasing
 
         public void InitiatePurchase(Product product)
         {
-            if (product == null || !product.availableToPurchase || !products.all.Contains(product))
-                m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-            else if (!WillPay)
+            if (!WillPay)
                 m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             else
             {

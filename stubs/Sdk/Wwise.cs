@@ -4,26 +4,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
+// Only the type is used (AkEventCallbackMsg.type); no callback is ever raised.
 public enum AkCallbackType
 {
-    AK_EndOfEvent = 0x1,
-    AK_EndOfDynamicSequenceItem = 0x2,
-    AK_Marker = 0x4,
-    AK_Duration = 0x8,
-    AK_Starvation = 0x20,
-    AK_MusicPlaylistSelect = 0x40,
-    AK_MusicPlayStarted = 0x80,
-    AK_MusicSyncBeat = 0x100,
-    AK_MusicSyncBar = 0x200,
-    AK_MusicSyncEntry = 0x400,
-    AK_MusicSyncExit = 0x800,
-    AK_MusicSyncGrid = 0x1000,
-    AK_MusicSyncUserCue = 0x2000,
-    AK_MusicSyncPoint = 0x4000,
-    AK_MIDIEvent = 0x10000,
-    AK_EnableGetSourcePlayPosition = 0x100000,
-    AK_EnableGetMusicPlayPosition = 0x200000,
-    AK_EnableGetSourceStreamBuffering = 0x400000
 }
 
 public static class AkSoundEngine

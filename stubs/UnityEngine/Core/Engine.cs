@@ -59,12 +59,6 @@ namespace UnityStub
             Coroutines.ResumeEndOfFrame();
             World.ProcessDestroys();
         }
-
-        public static void Run(float seconds)
-        {
-            int n = (int)Math.Ceiling(seconds / FrameTime - 1e-4);
-            for (int i = 0; i < n && !QuitRequested; i++) Frame();
-        }
     }
 
     public static class Scenes
@@ -206,7 +200,7 @@ namespace UnityStub
         internal static Component AddComponent(GameObject go, Type type)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (var req in new[] { rc.m_Type0, rc.m_Type1 })
                 {
                     var add = req != null && req.IsAbstract ? (typeof(Collider).IsAssignableFrom(req) ? typeof(BoxCollider) : null) : req;
                     if (add != null && go.GetComponent(req) == null) go.AddComponent(add);
@@ -214,7 +208,7 @@ namespace UnityStub
             var c = go.AddComponentRaw(type);
             if (c is Transform) return c;
             if (s_BuildDepth > 0) AddPending(c);
-            else if (go.activeInHierarchy && !go.IsAsset) Wake(c);
+            else if (go.ActiveInScene) Wake(c);
             return c;
         }
 
@@ -223,6 +217,12 @@ namespace UnityStub
             if (!c.m_Awoken) { c.m_Awoken = true; Send(c, "Awake"); }
             var b = c as Behaviour;
             if (b != null && b.m_Enabled && !b.m_Live && !b.m_Dead && b.gameObject.activeInHierarchy) { b.m_Live = true; Send(b, "OnEnable"); }
+        }
+
+        static void Disable(Component c)
+        {
+            var b = c as Behaviour;
+            if (b != null && b.m_Live) { b.m_Live = false; Send(b, "OnDisable"); }
         }
 
         internal static Component AddPending(Component c) { c.m_Pending = true; s_Pending.Add(c); return c; }
@@ -234,14 +234,14 @@ namespace UnityStub
             s_Pending.Clear();
             foreach (var c in list) c.m_Pending = false;
             foreach (var c in list)
-                if (!c.m_Dead && c.gameObject.activeInHierarchy && !c.gameObject.IsAsset) Wake(c);
+                if (!c.m_Dead && c.gameObject.ActiveInScene) Wake(c);
         }
 
         internal static void EnabledChanged(Behaviour b)
         {
             if (b.m_Dead || !b.m_Awoken || b.m_Pending) return;
-            if (!b.m_Enabled) { if (b.m_Live) { b.m_Live = false; Send(b, "OnDisable"); } }
-            else if (!b.m_Live && b.gameObject.activeInHierarchy && !b.gameObject.IsAsset) { b.m_Live = true; Send(b, "OnEnable"); }
+            if (!b.m_Enabled) Disable(b);
+            else if (b.gameObject.ActiveInScene) Wake(b);
         }
 
         internal static void SetActive(GameObject go, bool value)
@@ -263,8 +263,7 @@ namespace UnityStub
             {
                 if (c.m_Dead || c.m_Pending) continue;
                 if (activate) { if (!go.activeInHierarchy) return; Wake(c); continue; }
-                var b = c as Behaviour;
-                if (b != null && b.m_Live) { b.m_Live = false; Send(b, "OnDisable"); }
+                Disable(c);
                 if (c is MonoBehaviour) Coroutines.StopAll((MonoBehaviour)c);
             }
             foreach (var child in go.transform.m_Children.ToArray())
@@ -299,8 +298,7 @@ namespace UnityStub
                 if (!go.IsAsset)
                 {
                     foreach (var g in all)
-                        foreach (var b in g.m_Components.OfType<Behaviour>().ToArray())
-                            if (b.m_Live) { b.m_Live = false; Send(b, "OnDisable"); }
+                        foreach (var c in g.m_Components.ToArray()) Disable(c);
                     foreach (var g in all)
                         foreach (var c in g.m_Components.ToArray())
                             if (c.m_Awoken && !c.m_Dead) Send(c, "OnDestroy");
@@ -312,8 +310,7 @@ namespace UnityStub
             else if (comp != null)
             {
                 if (comp is Transform) { Debug.LogError("Can't destroy Transform component of '" + comp.name + "'."); return; }
-                var b = comp as Behaviour;
-                if (b != null && b.m_Live) { b.m_Live = false; Send(b, "OnDisable"); }
+                Disable(comp);
                 if (comp.m_Awoken) Send(comp, "OnDestroy");
                 comp.gameObject.m_Components.Remove(comp);
                 Kill(comp);
@@ -340,7 +337,7 @@ namespace UnityStub
         {
             foreach (var go in Objects.ToArray())
             {
-                if (go.m_Dead || go.IsAsset || !go.activeInHierarchy) continue;
+                if (!go.ActiveInScene) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.m_Components.ToArray())
                     if (!c.m_Dead && type.IsInstanceOfType(c)) yield return c;
@@ -353,10 +350,16 @@ namespace UnityStub
         }
 
         // ---- scenes ----
+        static int SceneIndex(string name)
+        {
+            int index = Scenes.IndexOf(name);
+            if (index < 0) Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            return index;
+        }
+
         internal static void RequestLoad(string name, LoadSceneMode mode)
         {
-            if (Scenes.IndexOf(name) < 0) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
-            s_Loads.Add(new KeyValuePair<string, LoadSceneMode>(name, mode));
+            if (SceneIndex(name) >= 0) s_Loads.Add(new KeyValuePair<string, LoadSceneMode>(name, mode));
         }
 
         internal static void ProcessLoads()
@@ -368,8 +371,8 @@ namespace UnityStub
 
         internal static void LoadNow(string name, LoadSceneMode mode, bool notify)
         {
-            int index = Scenes.IndexOf(name);
-            if (index < 0) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
+            int index = SceneIndex(name);
+            if (index < 0) return;
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var go in Objects.ToArray())

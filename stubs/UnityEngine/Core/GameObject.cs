@@ -40,6 +40,7 @@ namespace UnityEngine
             }
         }
         internal bool IsAsset { get { return transform.root.gameObject.m_Asset; } }
+        internal bool ActiveInScene { get { return activeInHierarchy && !IsAsset; } }
 
         public void SetActive(bool value) { World.SetActive(this, value); }
 
@@ -80,18 +81,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            if (!includeInactive && !activeInHierarchy) return null;
-            var c = GetComponent(type);
-            if (c != null) return c;
-            foreach (var child in transform.m_Children)
-            {
-                c = child.gameObject.GetComponentInChildren(type, includeInactive);
-                if (c != null) return c;
-            }
-            return null;
-        }
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -107,7 +97,6 @@ namespace UnityEngine
             foreach (var child in transform.m_Children) child.gameObject.CollectInChildren(type, includeInactive, list);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
         public void SendMessage(string methodName, object value)
         {
             bool received = false;
@@ -123,7 +112,7 @@ namespace UnityEngine
             var segs = parts.Where((p, i) => !(rooted && i == 0)).ToArray();
             foreach (var go in World.Objects)
             {
-                if (go.m_Dead || go.IsAsset || !go.activeInHierarchy || go.name != segs[segs.Length - 1]) continue;
+                if (!go.ActiveInScene || go.name != segs[segs.Length - 1]) continue;
                 var t = go.transform;
                 int i = segs.Length - 2;
                 for (; i >= 0 && t.m_Parent != null && t.m_Parent.gameObject.name == segs[i]; i--) t = t.m_Parent;
@@ -150,20 +139,11 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
-        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component

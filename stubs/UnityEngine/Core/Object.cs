@@ -24,26 +24,20 @@ namespace UnityEngine
         public int GetInstanceID() { return m_InstanceID; }
         internal Object CloneRaw() { var o = (Object)MemberwiseClone(); o.m_InstanceID = ++s_NextId; return o; }
         public override int GetHashCode() { return m_InstanceID; }
-        public override bool Equals(object other)
-        {
-            var o = other as Object;
-            if (o == null && other != null && !(other is Object)) return false;
-            return Compare(this, o);
-        }
+        public override bool Equals(object other) { return (other == null || other is Object) && Compare(this, other as Object); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
+        // A destroyed object equals null, as in Unity.
         static bool Compare(Object a, Object b)
         {
-            bool an = (object)a == null || a.m_Dead, bn = (object)b == null || b.m_Dead;
-            if (an || bn) return an && bn && ((object)a == null || (object)b == null || ReferenceEquals(a, b));
+            if ((object)a == null) return (object)b == null || b.m_Dead;
+            if ((object)b == null) return a.m_Dead;
             return ReferenceEquals(a, b);
         }
         public static bool operator ==(Object a, Object b) { return Compare(a, b); }
         public static bool operator !=(Object a, Object b) { return !Compare(a, b); }
         public static implicit operator bool(Object o) { return (object)o != null && !o.m_Dead; }
 
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
 
@@ -64,7 +58,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return World.FindObjects(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return World.FindObjects(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return World.FindObjects(type).ToArray(); }
     }
 }
 
@@ -90,7 +83,7 @@ namespace UnityStub
                 if (parent != null) root.transform.SetParent(parent, false);
                 else { root.transform.position = srcGo.transform.position; root.transform.rotation = srcGo.transform.rotation; }
                 foreach (var pair in map.ToList())
-                    if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map, IsEngine(pair.Key.GetType()));
+                    if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map, false);
                 root.name = srcGo.name + "(Clone)";
             }
             finally { World.EndBuild(); }
@@ -133,19 +126,18 @@ namespace UnityStub
             if (src is Behaviour) ((Behaviour)dst).m_Enabled = ((Behaviour)src).m_Enabled;
             for (var type = src.GetType(); type != null && type != stopAt && type != typeof(Component) && type != typeof(Behaviour)
                  && type != typeof(MonoBehaviour) && type != typeof(Object) && type != typeof(object); type = type.BaseType)
+            {
+                bool every = all || IsEngine(type);
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || !(all || IsEngine(type)) && !IsSerialized(f)) continue;
+                    if (f.IsNotSerialized || !every && !IsSerialized(f)) continue;
                     object v;
-                    if (TryCopy(f.GetValue(src), f.FieldType, map, all || IsEngine(type), out v)) f.SetValue(dst, v);
+                    if (TryCopy(f.GetValue(src), f.FieldType, map, every, out v)) f.SetValue(dst, v);
                 }
+            }
         }
 
-        static bool IsSerialized(FieldInfo f)
-        {
-            if (f.IsInitOnly || f.IsNotSerialized) return false;
-            return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
-        }
+        static bool IsSerialized(FieldInfo f) { return !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)); }
 
         static bool TryCopy(object v, Type declared, Dictionary<Object, Object> map, bool all, out object result)
         {

@@ -15,20 +15,19 @@ namespace UnityEngine
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
         internal abstract Physics.Shape Shape();
-        internal bool Live { get { return m_Enabled && !m_Dead && gameObject.activeInHierarchy && !gameObject.IsAsset; } }
+        internal bool Live { get { return m_Enabled && !m_Dead && gameObject.ActiveInScene; } }
     }
 
     public class BoxCollider : Collider
     {
-        Vector3 m_Center, m_Size = Vector3.one;
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        Vector3 m_Size = Vector3.one;
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 
         internal override Physics.Shape Shape()
         {
             var s = transform.lossyScale;
             var half = new Vector3(Math.Abs(m_Size.x * s.x), Math.Abs(m_Size.y * s.y), Math.Abs(m_Size.z * s.z)) * 0.5f;
-            return new Physics.Shape { Centre = transform.TransformPoint(m_Center), Rotation = transform.rotation, Half = half, Radius = Math.Min(half.x, Math.Min(half.y, half.z)) };
+            return new Physics.Shape { Centre = transform.position, Rotation = transform.rotation, Half = half, Radius = Math.Min(half.x, Math.Min(half.y, half.z)) };
         }
     }
 
@@ -51,8 +50,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public struct LayerMask
@@ -60,7 +57,6 @@ namespace UnityEngine
         static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Targets", "LOD", "Gaze" };
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
@@ -69,8 +65,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-
         internal struct Shape
         {
             public Vector3 Centre, Half;
@@ -108,8 +102,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
@@ -122,7 +114,7 @@ namespace UnityEngine
                 if (float.IsNaN(t) || t > best) continue;
                 best = t;
                 hit = true;
-                hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(t), distance = t };
+                hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(t) };
             }
             return hit;
         }
@@ -130,7 +122,7 @@ namespace UnityEngine
         // Trigger detection: colliders whose centre moved since the last step are swept against the others. A move longer
         // than MaxSweep in one step is a transform set directly (a teleport): as in Unity, only its end is tested.
         const float MaxSweep = 10f;
-        static readonly Dictionary<Collider, Vector3> s_Last = new Dictionary<Collider, Vector3>();
+        static Dictionary<Collider, Vector3> s_Last = new Dictionary<Collider, Vector3>();
         static readonly HashSet<Tuple<Collider, Collider>> s_Touching = new HashSet<Tuple<Collider, Collider>>();
 
         internal static void Reset() { s_Last.Clear(); s_Touching.Clear(); }
@@ -158,19 +150,18 @@ namespace UnityEngine
                 }
                 now[live[i]] = shapes[i].Centre;
             }
-            s_Last.Clear();
-            foreach (var p in now) s_Last[p.Key] = p.Value;
+            s_Last = now;
             s_Touching.RemoveWhere(p => !now.ContainsKey(p.Item1) || !now.ContainsKey(p.Item2));
 
             var entered = new List<Tuple<Collider, Collider>>();
-            var done = new HashSet<long>();
+            var done = new HashSet<Tuple<Collider, Collider>>();
             foreach (int i in movers)
                 for (int j = 0; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
                     if (i == j || a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger)) continue;
-                    if (!done.Add((long)Math.Min(i, j) << 32 | (uint)Math.Max(i, j))) continue;
                     var key = a.GetInstanceID() < b.GetInstanceID() ? Tuple.Create(a, b) : Tuple.Create(b, a);
+                    if (!done.Add(key)) continue;
                     var rel = moves[i] - moves[j];
                     bool overlap = Sweep(shapes[j], shapes[i].Centre - rel, rel, shapes[i].Radius) || Sweep(shapes[i], shapes[j].Centre + rel, -rel, shapes[j].Radius);
                     if (!overlap) s_Touching.Remove(key);

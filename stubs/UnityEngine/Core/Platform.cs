@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float smoothDeltaTime { get; private set; }
-        public static float fixedTime { get { return s_FixedTime; } }
         public static float fixedDeltaTime { get; set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeScale { get; set; }
@@ -116,9 +115,7 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
 
         public static string dataPath { get { return Engine.DataPath; } }
-        public static string persistentDataPath { get { return Engine.DataPath; } }
         public static string unityVersion { get { return "5.6.0f3"; } }
-        public static bool isEditor { get { return false; } }
 
         public static void Quit()
         {
@@ -169,7 +166,7 @@ namespace UnityEngine
             s3 = s2 * 1812433253u + 1u;
         }
 
-        public static int seed { get { return s_Seed; } set { InitState(value); } }
+        public static int seed { get { return s_Seed; } }
 
         static uint Next()
         {
@@ -188,7 +185,7 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string m_Name;
         public AndroidJavaObject(string className, params object[] args) { m_Name = className; }
@@ -202,7 +199,6 @@ namespace UnityEngine
         {
             Debug.Log("[Android] " + m_Name + "." + methodName + "(" + string.Join(", ", args) + ") (no Android bridge)");
         }
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

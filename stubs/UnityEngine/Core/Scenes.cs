@@ -43,7 +43,6 @@ namespace UnityEngine
         static readonly string[] s_TextExtensions = { ".json", ".txt", ".bytes" };
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object obj;
@@ -64,7 +63,7 @@ namespace UnityEngine
             else if (systemTypeInstance == typeof(Sprite)) blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
             else if (systemTypeInstance == typeof(Material)) blank = new Material(Shader.Find("Standard"));
             if (blank == null) return null;
-            blank.name = System.IO.Path.GetFileName(path);
+            blank.name = Path.GetFileName(path);
             Assets.Cache(path, blank);
             return blank;
         }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -28,7 +27,7 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
             set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 lossyScale
         {
             get
@@ -50,7 +49,6 @@ namespace UnityEngine
                 return m_Parent == null ? m : m_Parent.localToWorldMatrix * m;
             }
         }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -60,7 +58,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
-            return Unscale(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition));
+            return Divide(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition), m_LocalScale);
         }
         public Vector3 TransformVector(Vector3 v)
         {
@@ -68,9 +66,9 @@ namespace UnityEngine
             return v;
         }
 
-        Vector3 Unscale(Vector3 v)
+        // Per axis v / s, 0 on a zero scale.
+        static Vector3 Divide(Vector3 v, Vector3 s)
         {
-            var s = m_LocalScale;
             return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
         }
 
@@ -80,7 +78,6 @@ namespace UnityEngine
         public Transform GetChild(int index) { return m_Children[index]; }
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_Parent) return;
@@ -94,12 +91,7 @@ namespace UnityEngine
             if (worldPositionStays)
             {
                 position = pos; rotation = rot;
-                if (p != null)
-                {
-                    var ps = p.lossyScale;
-                    scale = new Vector3(ps.x == 0f ? 0f : scale.x / ps.x, ps.y == 0f ? 0f : scale.y / ps.y, ps.z == 0f ? 0f : scale.z / ps.z);
-                }
-                m_LocalScale = scale;
+                m_LocalScale = p == null ? scale : Divide(scale, p.lossyScale);
             }
             if (wasActive != gameObject.activeInHierarchy) World.Propagate(gameObject, !wasActive);
         }
@@ -115,8 +107,6 @@ namespace UnityEngine
         }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             var f = worldPosition - position;

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
         public void RemoveListener(UnityAction call) { m_Calls.RemoveAll(c => c == call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke()
         {

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    public struct Matrix4x4
     {
         public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
@@ -55,9 +55,6 @@ namespace UnityEngine
         }
 
         public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-        public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-        public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-        public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -68,12 +65,6 @@ namespace UnityEngine
         {
             Matrix4x4 m = identity;
             m.m00 = v.x; m.m11 = v.y; m.m22 = v.z;
-            return m;
-        }
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
             return m;
         }
 
@@ -117,11 +108,6 @@ namespace UnityEngine
             return res;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return MultiplyPoint3x4(p) / w;
-        }
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
@@ -144,29 +130,6 @@ namespace UnityEngine
                 for (int c = 0; c < 4; c++)
                     m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
             return m;
-        }
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-        }
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
-        {
-            for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false;
-            return true;
-        }
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
-
-        public bool Equals(Matrix4x4 other) { return this == other; }
-        public override bool Equals(object other) { return other is Matrix4x4 && this == (Matrix4x4)other; }
-        public override int GetHashCode()
-        {
-            int h = 0;
-            for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode();
-            return h;
         }
         public override string ToString()
         {

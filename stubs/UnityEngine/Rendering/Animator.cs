@@ -20,17 +20,6 @@ namespace UnityEngine
             set { _events = new List<AnimationEvent>(value); }
         }
 
-        // No curves here: the clip lasts until its last event.
-        public float length
-        {
-            get
-            {
-                float l = 0f;
-                foreach (AnimationEvent e in _events) l = Mathf.Max(l, e.time);
-                return l;
-            }
-        }
-
         public void AddEvent(AnimationEvent evt) { _events.Add(evt); }
     }
 

@@ -8,7 +8,6 @@ namespace UnityEngine
         static readonly List<Camera> s_Enabled = new List<Camera>();
 
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
 
@@ -49,7 +48,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f;
     }
 
     public static class RenderSettings
@@ -68,6 +66,5 @@ namespace UnityEngine
         public static Color color = Color.white;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 }

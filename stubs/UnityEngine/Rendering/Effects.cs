@@ -3,8 +3,8 @@ namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
+        const float Duration = 1f;
         float _radius = 1f;
-        float _duration = 1f;
         float _playTime = -1f;
 
         public Color startColor = Color.white;
@@ -19,15 +19,12 @@ namespace UnityEngine
         }
 
         public ShapeModule shape { get { return new ShapeModule(this); } }
-        public float duration { get { return _duration; } }
 
-        public void Play() { _playTime = Time.time; }
-
-        // Alive until its duration has passed (scaled time) since it was played or first looked at.
+        // Alive until its duration has passed (scaled time) since it was first looked at.
         public bool IsAlive()
         {
             if (_playTime < 0f) _playTime = Time.time;
-            return Time.time - _playTime < _duration;
+            return Time.time - _playTime < Duration;
         }
     }
 

@@ -35,14 +35,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { _floats[name] = value; }
         public float GetFloat(string name) { float f; _floats.TryGetValue(name, out f); return f; }
         public void SetVector(string name, Vector4 value) { _vectors[name] = value; }
-        public Vector4 GetVector(string name) { Vector4 v; _vectors.TryGetValue(name, out v); return v; }
         public void SetTexture(string name, Texture value) { _textures[name] = value; }
         public Texture GetTexture(string name) { Texture t; _textures.TryGetValue(name, out t); return t; }
-
-        public bool HasProperty(string name)
-        {
-            return _colors.ContainsKey(name) || _floats.ContainsKey(name) || _vectors.ContainsKey(name) || _textures.ContainsKey(name);
-        }
 
         public void CopyPropertiesFromMaterial(Material mat)
         {

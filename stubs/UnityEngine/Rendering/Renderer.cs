@@ -58,7 +58,6 @@ namespace UnityEngine
     {
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public float time = 5f;
 
         public void Clear() { }
     }

@@ -5,15 +5,8 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
     public class Texture : Object
     {
-        protected int _width, _height;
-
-        public int width { get { return _width; } }
-        public int height { get { return _height; } }
-
         public IntPtr GetNativeTexturePtr() { return IntPtr.Zero; }
     }
 
@@ -23,6 +16,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        int _width, _height;
         Color[] _pixels;
 
         public Texture2D(int width, int height)
@@ -32,7 +26,6 @@ namespace UnityEngine
             _pixels = new Color[width * height];
             for (int i = 0; i < _pixels.Length; i++) _pixels[i] = Color.black;
         }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
         // Reads the screen into the texture at (destX, destY); nothing is rendered here, so the screen is black.
         public void ReadPixels(Rect source, int destX, int destY)
@@ -108,12 +101,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+            return new Sprite { name = texture != null ? texture.name : "" };
         }
     }
 }

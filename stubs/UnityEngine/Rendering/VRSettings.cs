@@ -3,7 +3,6 @@ namespace UnityEngine.VR
 {
     public static class VRSettings
     {
-        public static bool enabled;
         public static bool showDeviceView = true;
     }
 }

@@ -11,8 +11,7 @@ namespace Unity.Components.Scene
     {
         public static T GetOrCreate<T>(GameObject go) where T : Component
         {
-            var component = go.GetComponent<T>();
-            return component != null ? component : go.AddComponent<T>();
+            return (T)GetOrCreate(go, typeof(T));
         }
 
         public static T Create<T>(GameObject go) where T : Component

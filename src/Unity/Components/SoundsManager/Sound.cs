@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Unity.Components.SoundsManager.Tools;
 using UnityEngine;
 
@@ -11,17 +10,14 @@ namespace Unity.Components.SoundsManager
     public static class Sound
     {
         private static GameObject _host;
-        private static GameObject _prototype3D;
-        private static readonly List<AudioSourceController> _voices = new List<AudioSourceController>();
 
         public static bool IsPaused { get; private set; }
 
         /// <summary>
-        /// Registers the prefab used for positional sounds.
+        /// The prefab for positional sounds; nothing here plays one, so it is not kept.
         /// </summary>
         public static void Set3DPrototype(GameObject prototype)
         {
-            _prototype3D = prototype;
         }
 
         /// <summary>
@@ -56,23 +52,20 @@ namespace Unity.Components.SoundsManager
             foreach (var voice in Voices())
                 if (voice.IsFree)
                     return voice;
-            var created = _host.AddComponent<AudioSourceController>();
-            _voices.Add(created);
-            return created;
+            return _host.AddComponent<AudioSourceController>();
         }
 
         /// <summary>
         /// The voices on the host object, made anew when that object is gone (after a relaunch).
         /// </summary>
-        private static List<AudioSourceController> Voices()
+        private static AudioSourceController[] Voices()
         {
             if (_host == null)
             {
                 _host = new GameObject("Sound");
                 Object.DontDestroyOnLoad(_host);
-                _voices.Clear();
             }
-            return _voices;
+            return _host.GetComponents<AudioSourceController>();
         }
     }
 }
