@@ -14,11 +14,14 @@ namespace Unity.Components.SoundsManager
         public static bool IsPaused { get; private set; }
 
         /// <summary>
-        /// The prefab for positional sounds; nothing here plays one, so it is not kept.
+        /// Registers the prefab that positional sounds are cloned from.
         /// </summary>
         public static void Set3DPrototype(GameObject prototype)
         {
+            Prototype3D = prototype;
         }
+
+        public static GameObject Prototype3D { get; private set; }
 
         /// <summary>
         /// Plays the clip at that Resources path; null when there is no such clip.
