@@ -56,8 +56,7 @@ namespace Host
 			switch (cmd)
 			{
 				case "look":
-					var go = arg.StartsWith("#") ? _targets[int.Parse(arg.Substring(1)) - 1].gameObject : GameObject.Find(arg);
-					if (go == null) throw new ArgumentException("no active object " + arg);
+					var go = arg.StartsWith("#") ? _targets[int.Parse(arg.Substring(1)) - 1].gameObject : Find(arg);
 					_lookAt = go.transform;
 					// A second and a frame, so a default 1 s dwell completes while looking.
 					Step(1f + Engine.FrameTime);
@@ -68,6 +67,8 @@ namespace Host
 				case "press": Gui.Press(arg); Step(0); break;
 				case "click": InputState.Click(GameObject.Find(arg)); Step(0); break;
 				case "hand": Hand(arg); Step(0); break;
+				case "menu": return Menu(arg);
+				case "list": return List(Find(arg));
 				case "show": return Show();
 				case "targets": return Targets();
 				case "scene": Start(arg); break;
@@ -113,6 +114,50 @@ namespace Host
 				case "click": GvrController.Click(); break;
 				case "app": GvrController.App(); break;
 			}
+		}
+
+		static GameObject Find(string name)
+		{
+			var go = GameObject.Find(name);
+			if (go == null) throw new ArgumentException("no active object " + name);
+			return go;
+		}
+
+		// Runs an item of a component's inspector menu ([ContextMenu]) on that object, as the editor does.
+		static string Menu(string arg)
+		{
+			var go = Find(arg.Split(' ')[0]);
+			var item = arg.Substring(go.name.Length).Trim();
+			var items = go.GetComponents<MonoBehaviour>().SelectMany(c => c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+				.Where(m => m.GetCustomAttributes<ContextMenu>().Any(a => a.menuItem == item)).Select(m => (c, m))).ToList();
+			if (items.Count == 0) throw new ArgumentException("no menu item " + item + " on " + go.name);
+			foreach (var (c, m) in items)
+				m.Invoke(c, null);
+			return List(go);
+		}
+
+		// The object's children, as the editor's hierarchy and inspector show them: position and the public settings of
+		// each component.
+		static string List(GameObject go)
+		{
+			var o = new StringBuilder();
+			foreach (Transform child in go.transform)
+			{
+				o.Append("  " + child.name + " at " + child.position + ":");
+				foreach (var c in child.gameObject.GetComponents<Component>().Where(c => !(c is Transform)))
+				{
+					o.Append(" " + c.GetType().Name);
+					for (var t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
+					{
+						foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+							o.Append(" " + f.Name + "=" + f.GetValue(c));
+						foreach (var p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+							o.Append(" " + p.Name + "=" + p.GetValue(c));
+					}
+				}
+				o.AppendLine();
+			}
+			return o.ToString();
 		}
 
 		static object Static(string name)

@@ -10,6 +10,7 @@ public class ColliderProvider : MonoBehaviour
 	/// A child named with at least three parts split by '_' gets a sphere whose radius is the
 	/// second part times RadiusMul; "a_2_b" with RadiusMul 1.5 gives 3.
 	/// </summary>
+	[ContextMenu("Make")]
 	public void Make()
 	{
 		for(int i = 0;i < transform.childCount; i++)

@@ -15,7 +15,7 @@ public class CreepWavesController : MonoBehaviour {
 	[Range(0f, 100f)] public float Speed = 10f;
 	[Range(0f, 100f)] public float Deviations = 3f;
 	
-	private Spline _spline;
+	[SerializeField] private Spline _spline;
 	private float _lastWaveTime;
 	private int _counter;
 	private GameObject _base;

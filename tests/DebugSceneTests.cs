@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using App.Controllers;
 using App.Data;
 using Localization;
 using UnityEngine;
@@ -64,16 +65,22 @@ public class DebugSceneTests
 	{
 		Play.Boot("assistantdebug");
 		Play.Do("press Theory", "press CriticalPoint", "wait 0.2");
-		Assert.Equal(TextResources.GetString("dlg_CriticalPoint1"), Play.Text("SubtitlesText"));
+		Assert.Equal("Hurry, the track is almost over.", Play.Text("SubtitlesText"));
 
 		Play.Do("wait 3", "press Test Dialogs", "press Theory", "wait 0.2");
-		Assert.Equal(TextResources.GetString("dlg_Theory1"), Play.Text("SubtitlesText"));
+		Assert.Equal("Let us look closer at how a feeling is made.", Play.Text("SubtitlesText"));
 	}
 
 	[Fact]
 	public void RacingTestRunsADebugRaceWhenNoStageWasPlayed()
 	{
 		Play.Boot("racingtest");
+		Play.Do("wait 2");
+		Assert.False(Play.View.IsFaded() || Play.View.IsFadeInProgress);
+		Play.Do("key Pause");
+		Assert.True(PauseMenuController.IsPaused);
+		Play.Do("key Pause");
+		Assert.False(PauseMenuController.IsPaused);
 		Play.Until(() => Play.Logs.Any(l => l.StartsWith("Log Received OnTrackFinished Event, winner = ")), 120);
 		Assert.Equal(ScenarioState.Racing, Play.Model.State);
 		Assert.Equal("debug1", Play.Model.Stage.StartDestiny.Data.Id);
@@ -151,7 +158,7 @@ public class DebugSceneTests
 	}
 
 	[Fact]
-	public void HelperWidgetsTypeCountLocaliseAndDropCreepsWithoutSpline()
+	public void HelperWidgetsTypeCountLocaliseAndFlyCreepWaves()
 	{
 		Play.Boot("helpers");
 		var widget = Object.FindObjectOfType<InfoWidgetView>();
@@ -159,7 +166,7 @@ public class DebugSceneTests
 		Assert.Equal("", Play.Text("Label"));
 		Assert.True(widget.Image.enabled);
 
-		Assert.Equal(TextResources.GetString("btn_Start"), Play.Text("StartLabel"));
+		Assert.Equal("Start", Play.Text("StartLabel"));
 		var data = Program.LoadStaticData();
 		App.Data.Text text;
 		data.TryGetText("btn_Start", out text);
@@ -168,8 +175,13 @@ public class DebugSceneTests
 		Assert.Equal("Go", Play.Text("StartLabel"));
 		TextResources.Init(Program.LoadStaticData());
 
-		Assert.Contains("Error data assert: Unable to init creeps without sprite", Play.Logs);
-		Assert.Null(GameObject.Find("CreepWaves").GetComponent<CreepWavesController>());
+		Play.Do("wait 4.5");
+		var creeps = GameObject.Find("__Creeps__").GetComponentsInChildren<CreepController>();
+		Assert.Equal(10, creeps.Length);
+		var from = creeps[0].transform.position;
+		Play.Do("wait 1");
+		Assert.NotEqual(from, creeps[0].transform.position);
+		Play.Until(() => creeps[0] == null, 10);
 	}
 
 	[Fact]
@@ -190,7 +202,7 @@ public class DebugSceneTests
 	public void EditorToolsCopyLodSettingsAndSizeColliders()
 	{
 		Play.Boot("editortools");
-		GameObject.Find("LODs").GetComponent<R4.LODMaker>().Make();
+		Play.Do("menu LODs Make");
 		foreach (var child in new[] { "lod_a", "lod_b" })
 		{
 			var group = GameObject.Find(child).GetComponent<LODGroup>();
@@ -202,7 +214,7 @@ public class DebugSceneTests
 		new GameObject("bare").AddComponent<R4.LODMaker>().Make();
 		Assert.Contains("Error No LODGroup on parent !", Play.Logs);
 
-		GameObject.Find("Colliders").GetComponent<ColliderProvider>().Make();
+		Play.Do("menu Colliders Make");
 		Assert.Equal(6, GameObject.Find("race_4_active_01").GetComponent<SphereCollider>().radius);
 		Assert.True(GameObject.Find("a_2_b").GetComponent<SphereCollider>().isTrigger);
 		Assert.Equal(3, GameObject.Find("a_2_b").GetComponent<SphereCollider>().radius);

@@ -4,8 +4,9 @@ using Unity.Components.Events;
 namespace Localization
 {
     /// <summary>
-    /// Texts by id from the static data (texts, then dialogs; case ignored). A missing id, or any id
-    /// before Init, gives the id itself.
+    /// Texts by id from the static data (texts, then dialogs; case ignored). A missing id gives the
+    /// id itself. Until a Program calls Init, the shipped static data is loaded on first use, so
+    /// scenes started without a Program show their texts too.
     /// </summary>
     public static class TextResources
     {
@@ -15,7 +16,17 @@ namespace Localization
 
         public static bool IsReady
         {
-            get { return _data != null; }
+            get { return Data != null; }
+        }
+
+        private static StaticData Data
+        {
+            get
+            {
+                if (_data == null)
+                    _data = Program.LoadStaticData();
+                return _data;
+            }
         }
 
         public static void Init(StaticData data)
@@ -26,7 +37,8 @@ namespace Localization
 
         public static string GetString(string id)
         {
-            if (_data != null && _data.TryGetText(id, out var text) && text.en != null)
+            Text text;
+            if (Data.TryGetText(id, out text) && text.en != null)
                 return text.en;
             return id;
         }

@@ -10,6 +10,7 @@ namespace R4
 		/// Copies the parent LODGroup's settings onto each direct child, adding a group where one
 		/// is missing; LOD levels are not copied.
 		/// </summary>
+		[ContextMenu("Make")]
 		public void Make()
 		{
 			LODGroup group = GetComponent<LODGroup>();

@@ -1,5 +1,6 @@
 // Stand-in for the Unity project's debug and sample scenes: each holds only the objects its script finds by name and
 // the inspector values it needs. "racingtest" is the racing scene opened on its own in the editor.
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using App.Controllers;
@@ -65,18 +66,20 @@ namespace UnityStub
 			N(null, "DebugLoader", 0, 0, 0, typeof(DebugLoader), typeof(RacingStatePlay));
 		}
 
-		// The editor's Play on this scene: once the Program has started, its own flow (Loading, then the main menu) is held
-		// and the Racing state entered.
+		// The editor's Play on this scene: once the Program has started and faded out of Loading, its own flow (the load of
+		// the main menu) is held and this scene taken as loaded for the Racing state, so the state is entered and the
+		// picture fades in as after any scene load.
 		class RacingStatePlay : MonoBehaviour
 		{
 			void Update()
 			{
 				var controller = Program.Instance != null ? Program.Instance.GetComponent<Controller>() : null;
-				if (controller == null || !controller.IsInited)
+				if (controller == null || !controller.IsInited || !Program.Instance.GetComponent<App.Views.View>().IsFaded())
 					return;
 				controller.StopAllCoroutines();
-				typeof(Controller).GetMethod("ChangeState", BindingFlags.NonPublic | BindingFlags.Instance)
-					.Invoke(controller, new object[] { ScenarioState.Racing });
+				typeof(Controller).GetField("_nowLoadingState", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, ScenarioState.Racing);
+				controller.StartCoroutine((IEnumerator)typeof(Controller).GetMethod("OnLevelWasLoaded", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(controller, new object[] { 0 }));
 				Destroy(this);
 			}
 		}
@@ -180,7 +183,13 @@ namespace UnityStub
 			N(null, "right", 10, 0, 3);
 
 			N(null, "LookAt", 3, 0, 4).AddComponent<LookAt>().LookAtThis = head;
-			N(null, "CreepWaves", 0, 0, 0, typeof(CreepWavesController));
+			var waves = N(null, "CreepWaves", 0, 0, 0).AddComponent<CreepWavesController>();
+			waves.Creeps = new[] { Prefab("creep") };
+			waves.Timeout = 5;
+			waves.Speed = 30;
+			// The serialized spline the creeps fly along, as the scene holds it.
+			typeof(CreepWavesController).GetField("_spline", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(waves,
+				new Utils.Splines.Spline { Points = { new Vector3(-30, 0, 40), new Vector3(0, 10, 50), new Vector3(30, 0, 40) } });
 		}
 
 		static void EditorToolsScene()
