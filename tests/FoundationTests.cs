@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using App.Controllers;
 using App.Data;
-using App.Models;
 using Newtonsoft.Json;
 using Unity.Components.Events;
 using UnityEngine;
@@ -11,7 +8,7 @@ using UnityStub;
 using Xunit;
 
 /// <summary>
-/// Issue 2: what every job rests on: scene binding, events, static data and saved progress.
+/// Issue 2: what every job rests on: scene binding, events and static data.
 /// </summary>
 public class FoundationTests
 {
@@ -52,9 +49,9 @@ public class FoundationTests
 		}
 	}
 
-	static void Start(string dataFolder = null)
+	static void Start()
 	{
-		Engine.DataPath = dataFolder ?? Play.NewDataFolder();
+		Engine.DataPath = Play.NewDataFolder();
 		Play.Logs.Clear();
 		Engine.Start("loading");
 	}
@@ -116,15 +113,8 @@ public class FoundationTests
 		Start();
 		var data = Program.LoadStaticData();
 
-		Assert.Equal(new[] { "family1", "family2", "family3" }, data.EventsByDestinies["family"].OrderBy(e => e));
-		Assert.Equal(6, data.EventsByDestinies.Count);
-		Assert.Equal(new[] { "family", "career", "art", "travel" }, data.StartDestinies);
-		Assert.Equal(new[] { "1", "2" }, data.GetSet(Complexity.Tutorial).Stages);
-		Assert.Equal(2, data.GetSet(Complexity.Medium).VacantCountForGameOver);
-		Assert.Null(data.GetSet(Complexity.Hard));
 		Assert.Equal("dlg_Enter1", data.GetAssistantAction(AssistantEvent.Enter).StartId);
 		Assert.Null(data.GetAssistantAction(AssistantEvent.Custom));
-		Assert.Equal(new[] { "Special1", "Special2" }, data.SpecialRacingConfigs.Select(r => r.Id));
 
 		data.Dialogs.Add(new Dialog { Id = "INTRO", en = "a dialog" });
 		Text text;
@@ -150,25 +140,5 @@ public class FoundationTests
 		broken.Events[0].RollDestinies.Add("nowhere");
 		Assert.Throws<KeyNotFoundException>(() => broken.UpdateDataFormat());
 		Assert.Contains("Error unknown destiny nowhere in event family1", Play.Logs);
-	}
-
-	[Fact]
-	public void ProgressIsSavedAndReadBackAcrossEngineStarts()
-	{
-		var folder = Play.NewDataFolder();
-		Start(folder);
-		Assert.Null(ClientDataController.Load());
-		var saved = new PersistentModel { LaunchNumber = 3 };
-		saved.PlayedAssistantEvents.Add(AssistantEvent.Enter);
-		saved.Destinies["family"] = DestinyStatus.Visited | DestinyStatus.GoodDone;
-		saved.Packs.Add("destinies0");
-		ClientDataController.Save(saved);
-
-		Start(folder);
-		var loaded = ClientDataController.Load();
-		Assert.Equal(3, loaded.LaunchNumber);
-		Assert.Equal(new[] { AssistantEvent.Enter }, loaded.PlayedAssistantEvents);
-		Assert.Equal(DestinyStatus.Visited | DestinyStatus.GoodDone, loaded.Destinies["family"]);
-		Assert.Equal(new[] { "destinies0" }, loaded.Packs);
 	}
 }

@@ -1,3 +1,5 @@
+// Stand-in for the platform's relaunch of the application (the game calls Relauncher.Relaunch to restart): the engine
+// stand-in starts afresh from the start scene, as a new process would.
 using UnityEngine;
 
 public static class Relauncher
