@@ -102,7 +102,6 @@ namespace UnityStub
         {
             var go = new GameObject(src.name);
             go.layer = src.layer;
-            go.tag = src.tag;
             go.m_ActiveSelf = src.m_ActiveSelf;
             map[src] = go;
             var st = src.transform;

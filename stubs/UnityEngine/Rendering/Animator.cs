@@ -33,7 +33,6 @@ namespace UnityEngine
     {
         // Stand-in extra: the clip played from enable (the controller's timeline).
         public AnimationClip Clip;
-        public float speed = 1f;
 
         string _state;
         float _stateTime;
@@ -61,7 +60,7 @@ namespace UnityEngine
 
         void Update()
         {
-            float dt = Time.deltaTime * speed;
+            float dt = Time.deltaTime;
             _stateTime += dt;
             if (Clip == null) return;
             _clipTime += dt;

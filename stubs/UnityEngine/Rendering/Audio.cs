@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop;
 
         bool _playing;
         float _startTime;
@@ -28,7 +27,7 @@ namespace UnityEngine
             get
             {
                 if (!_playing || _pausedAt >= 0f || clip == null) return false;
-                return loop || Time.realtimeSinceStartup - _startTime < clip.length;
+                return Time.realtimeSinceStartup - _startTime < clip.length;
             }
         }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
         Vector4[] _tangents = new Vector4[0];
         Vector2[] _uv = new Vector2[0];
         int[] _triangles = new int[0];
-        internal MeshFilter instanceOwner;
 
         public Bounds bounds;
 
@@ -31,15 +30,6 @@ namespace UnityEngine
             Bounds b = new Bounds(_vertices[0], Vector3.zero);
             foreach (Vector3 v in _vertices) b.Encapsulate(v);
             bounds = b;
-        }
-
-        internal Mesh Copy()
-        {
-            Mesh m = new Mesh();
-            m.name = name;
-            m._vertices = _vertices; m._normals = _normals; m._tangents = _tangents; m._uv = _uv; m._triangles = _triangles;
-            m.bounds = bounds;
-            return m;
         }
 
         // One mesh from all parts, each transformed by its matrix (normals by the inverse transpose).
@@ -93,22 +83,6 @@ namespace UnityEngine
         Mesh _mesh;
 
         public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
-
-        // The first get gives this filter its own copy of the shared mesh.
-        public Mesh mesh
-        {
-            get
-            {
-                if (_mesh == null || _mesh.instanceOwner != this)
-                {
-                    Mesh copy = _mesh != null ? _mesh.Copy() : new Mesh();
-                    if (_mesh != null) copy.name = _mesh.name + " Instance";
-                    copy.instanceOwner = this;
-                    _mesh = copy;
-                }
-                return _mesh;
-            }
-            set { _mesh = value; }
-        }
+        public Mesh mesh { get { return _mesh; } set { _mesh = value; } }
     }
 }
