@@ -34,7 +34,6 @@ namespace UnityEngine
         // Stand-in extra: the clip played from enable (the controller's timeline).
         public AnimationClip Clip;
 
-        string _state;
         float _stateTime;
         float _clipTime;
         int _fired;
@@ -42,7 +41,6 @@ namespace UnityEngine
         public void Play(string stateName) { Play(stateName, -1); }
         public void Play(string stateName, int layer)
         {
-            _state = stateName;
             _stateTime = 0f;
         }
 
