@@ -65,23 +65,11 @@ namespace Gvr.Internal
 
     public class Pose3D
     {
-        static readonly Matrix4x4 s_FlipZ = Matrix4x4.Scale(new Vector3(1, 1, -1));
-
-        public Vector3 Position { get; protected set; }
-        public Quaternion Orientation { get; protected set; } = Quaternion.identity;
-
-        protected void Set(Matrix4x4 matrix)
-        {
-            Position = matrix.GetColumn(3);
-            Orientation = Quaternion.LookRotation(matrix.GetColumn(2), matrix.GetColumn(1));
-        }
-
-        protected void SetRightHandedMatrix(Matrix4x4 matrix) { Set(s_FlipZ * matrix * s_FlipZ); }
     }
 
     public class MutablePose3D : Pose3D
     {
-        public void SetRightHanded(Matrix4x4 matrix) { SetRightHandedMatrix(matrix); }
+        public void SetRightHanded(Matrix4x4 matrix) { }
     }
 
     public class GvrProfile
