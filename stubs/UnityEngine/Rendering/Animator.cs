@@ -33,9 +33,7 @@ namespace UnityEngine
     {
         // Stand-in extra: the clip played from enable (the controller's timeline).
         public AnimationClip Clip;
-        public float speed = 1f;
 
-        string _state;
         float _stateTime;
         float _clipTime;
         int _fired;
@@ -43,7 +41,6 @@ namespace UnityEngine
         public void Play(string stateName) { Play(stateName, -1); }
         public void Play(string stateName, int layer)
         {
-            _state = stateName;
             _stateTime = 0f;
         }
 
@@ -61,7 +58,7 @@ namespace UnityEngine
 
         void Update()
         {
-            float dt = Time.deltaTime * speed;
+            float dt = Time.deltaTime;
             _stateTime += dt;
             if (Clip == null) return;
             _clipTime += dt;
