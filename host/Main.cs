@@ -128,16 +128,18 @@ namespace Host
 		{
 			var go = Find(arg.Split(' ')[0]);
 			var item = arg.Substring(go.name.Length).Trim();
-			var items = go.GetComponents<MonoBehaviour>().SelectMany(c => c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-				.Where(m => m.GetCustomAttributes<ContextMenu>().Any(a => a.menuItem == item)).Select(m => (c, m))).ToList();
-			if (items.Count == 0) throw new ArgumentException("no menu item " + item + " on " + go.name);
-			foreach (var (c, m) in items)
-				m.Invoke(c, null);
+			var ran = false;
+			foreach (var c in go.GetComponents<MonoBehaviour>())
+				foreach (var m in c.GetType().GetMethods().Where(m => m.GetCustomAttributes<ContextMenu>().Any(a => a.menuItem == item)))
+				{
+					m.Invoke(c, null);
+					ran = true;
+				}
+			if (!ran) throw new ArgumentException("no menu item " + item);
 			return List(go);
 		}
 
-		// The object's children, as the editor's hierarchy and inspector show them: position and the public settings of
-		// each component.
+		// The object's children: position and each component's public settings.
 		static string List(GameObject go)
 		{
 			var o = new StringBuilder();
@@ -148,12 +150,9 @@ namespace Host
 				{
 					o.Append(" " + c.GetType().Name);
 					for (var t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
-					{
-						foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-							o.Append(" " + f.Name + "=" + f.GetValue(c));
-						foreach (var p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-							o.Append(" " + p.Name + "=" + p.GetValue(c));
-					}
+						foreach (var m in t.GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+							if (m is FieldInfo || m is PropertyInfo)
+								o.Append(" " + m.Name + "=" + (m is FieldInfo f ? f.GetValue(c) : ((PropertyInfo)m).GetValue(c)));
 				}
 				o.AppendLine();
 			}

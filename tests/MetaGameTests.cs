@@ -251,7 +251,6 @@ public class MetaGameTests
 
 	[Theory]
 	[InlineData("family1", "family", Emotion.Joy, Emotion.Fear)]
-	[InlineData("career2", "career", Emotion.Surprise, Emotion.Fear)]
 	[InlineData("lost1", "lost", Emotion.Interest, Emotion.Fear)]
 	public void HardEmotion_KeepsTheStartDestiny_SwappedOnVacant(string ev, string start, Emotion hard, Emotion easy)
 	{

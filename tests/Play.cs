@@ -46,7 +46,7 @@ public static class Play
 		Logs.Clear();
 		AkSoundEngine.Calls.Clear();
 		Analytics.Sent.Clear();
-		// As in a new process, no texts are loaded until a Program or a text's first use loads them.
+		// No texts loaded, as in a new process.
 		typeof(Localization.TextResources).GetField("_data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		HostMain.Start(scene);
 		Do("wait 1");

@@ -5,8 +5,7 @@ namespace Localization
 {
     /// <summary>
     /// Texts by id from the static data (texts, then dialogs; case ignored). A missing id gives the
-    /// id itself. Until a Program calls Init, the shipped static data is loaded on first use, so
-    /// scenes started without a Program show their texts too.
+    /// id itself. Without a Program's Init, the shipped static data loads on first use.
     /// </summary>
     public static class TextResources
     {
@@ -21,12 +20,7 @@ namespace Localization
 
         private static StaticData Data
         {
-            get
-            {
-                if (_data == null)
-                    _data = Program.LoadStaticData();
-                return _data;
-            }
+            get { return _data ?? (_data = Program.LoadStaticData()); }
         }
 
         public static void Init(StaticData data)

@@ -66,9 +66,8 @@ namespace UnityStub
 			N(null, "DebugLoader", 0, 0, 0, typeof(DebugLoader), typeof(RacingStatePlay));
 		}
 
-		// The editor's Play on this scene: once the Program has started and faded out of Loading, its own flow (the load of
-		// the main menu) is held and this scene taken as loaded for the Racing state, so the state is entered and the
-		// picture fades in as after any scene load.
+		// The editor's Play on this scene: once the Program has faded out of Loading, this scene is taken as loaded for the
+		// Racing state instead of the main menu's, so the state is entered and the picture fades in.
 		class RacingStatePlay : MonoBehaviour
 		{
 			void Update()
@@ -187,7 +186,7 @@ namespace UnityStub
 			waves.Creeps = new[] { Prefab("creep") };
 			waves.Timeout = 5;
 			waves.Speed = 30;
-			// The serialized spline the creeps fly along, as the scene holds it.
+			// The scene's serialized spline.
 			typeof(CreepWavesController).GetField("_spline", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(waves,
 				new Utils.Splines.Spline { Points = { new Vector3(-30, 0, 40), new Vector3(0, 10, 50), new Vector3(30, 0, 40) } });
 		}

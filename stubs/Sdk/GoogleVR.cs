@@ -148,7 +148,7 @@ namespace Gvr.Internal
 
     public abstract class BaseVRDevice
     {
-        public GvrProfile Profile { get; protected set; } = new GvrProfile();
+        public GvrProfile Profile { get; } = new GvrProfile();
 
         protected MutablePose3D headPose = new MutablePose3D();
         protected MutablePose3D leftEyePose = new MutablePose3D();

@@ -9,7 +9,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
-    // An item of the component's menu in the inspector; the host's `menu` command runs it as the editor does.
+    // An inspector menu item; the host's `menu` command runs it.
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute
     {

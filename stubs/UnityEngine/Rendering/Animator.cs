@@ -14,11 +14,7 @@ namespace UnityEngine
     {
         List<AnimationEvent> _events = new List<AnimationEvent>();
 
-        public AnimationEvent[] events
-        {
-            get { return _events.ToArray(); }
-            set { _events = new List<AnimationEvent>(value); }
-        }
+        public AnimationEvent[] events { get { return _events.ToArray(); } }
 
         public void AddEvent(AnimationEvent evt) { _events.Add(evt); }
     }
