@@ -173,7 +173,6 @@ public class DebugSceneTests
 		text.en = "Go";
 		TextResources.Init(data);
 		Assert.Equal("Go", Play.Text("StartLabel"));
-		TextResources.Init(Program.LoadStaticData());
 
 		Play.Do("wait 4.5");
 		var creeps = GameObject.Find("__Creeps__").GetComponentsInChildren<CreepController>();
