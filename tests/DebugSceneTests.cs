@@ -98,6 +98,14 @@ public class DebugSceneTests
 		Assert.Equal(6, Play.Logs.Count(l => l.StartsWith("Warning result Input=")));
 		Play.Do("press Test");
 		Assert.Equal(12, Play.Logs.Count(l => l.StartsWith("Warning result Input=")));
+
+		// XOR is learned only through a rightly trained hidden layer.
+		var nn = Object.FindObjectOfType<NNReal.NeuralNetworkReal>();
+		nn.TrainSamples.Last().Results[0] = 0;
+		nn.EnoughError = 0.1f;
+		nn.Epochs = 2000;
+		Play.Do("press Start");
+		Assert.EndsWith("4/4", Play.Logs.Last(l => l.StartsWith("Log epoch ")));
 	}
 
 	[Fact]
@@ -131,7 +139,7 @@ public class DebugSceneTests
 	public void ConnectionsGraphSendsPulsesAlongTheGraphFromItsResource()
 	{
 		Play.Boot("graphtest");
-		Assert.Contains("Log nodes on 6 found graph", Play.Logs);
+		Assert.Contains("Log nodes on graph found 6", Play.Logs);
 		Assert.Equal(0, Pulse("n6"));
 		Play.Until(() => Pulse("n6") > 0.35f, 5);
 		Assert.Equal(0, Pulse("n1"));

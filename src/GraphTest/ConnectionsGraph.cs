@@ -39,7 +39,7 @@ namespace GraphTest
 			// built.
 			var text = Resources.Load<TextAsset>("Connections/" + name).text;
 			var dc = JsonConvert.DeserializeObject<Graph>(text, GlobalSettings.SerializerSettings);
-			Log.Debug("nodes on {0} found {1}", dc.Nodes.Count, name);
+			Log.Debug("nodes on {0} found {1}", name, dc.Nodes.Count);
 			HashSet<String> sns = new HashSet<string>();
 			// Both the single field and the array mark activators; the set drops duplicates.
 			sns.Add(NodeActivator);

@@ -34,8 +34,7 @@ namespace NNReal
                     var n = CreateNeuron(i, j, size);
 					if (i!=Layers.Count-1 && j==0)
 					{
-						// A nonzero PersistentValue overrides the sum, so this node always reads
-						// 1.
+						// With no inputs, this node reads its PersistentValue, so always 1.
 						n.PersistentValue = 1;
 					}
                     list.Add(n);
@@ -108,8 +107,7 @@ namespace NNReal
         void SetStartValues(Sample data)
         {
             // Writes into every layer-0 node, including the bias slot at index 0, so Values needs
-            // at least Layers[0]+1 entries. An input of 0 leaves PersistentValue 0, and that node
-            // then reads Sigm(0) = 0.5.
+            // at least Layers[0]+1 entries.
             for (int i = 0; i < _neurons[0].Count; i++)
             {
                 var n = _neurons[0][i];
@@ -201,15 +199,14 @@ namespace NNReal
                 var input = kvp.Key;
                 var w = kvp.Value;
 
-                // Scales by the input's sum, not its activation; for a bias input that is 1.
-                w.W = w.W + Alpha * Decision.Error * input.GetSumValue();
+                w.W = w.W + Alpha * Decision.Error * input.GetAValue();
             }
 
+            //prev layers, back to the first hidden one
+            for (int li = _neurons.Count - 2; li > 0; li--)
             {
-                //prev layer
-                var l = _neurons[_neurons.Count - 2];
-                // Only the layer before the output is updated; weights of any earlier layers keep
-                // their random values. The output weights read below were already changed above.
+                var l = _neurons[li];
+                // The output weights read below were already changed above.
                 foreach (var n in l)
                 {
                     float er = 0;
@@ -225,7 +222,7 @@ namespace NNReal
                         var input = kvp.Key;
                         var w = kvp.Value;
 
-                        w.W = w.W + Alpha * n.Error * input.GetSumValue();
+                        w.W = w.W + Alpha * n.Error * input.GetAValue();
                     }
                 }
             }
@@ -356,8 +353,8 @@ namespace NNReal
 
         public float GetSumValue()
         {
-            // Any nonzero PersistentValue wins, so 0 means the node is not persistent.
-            if (PersistentValue != 0)
+            // A node with no inputs (a bias or an input node) reads its PersistentValue, 0 included.
+            if (InputWeights.Count == 0)
             {
                 return PersistentValue;
             }
@@ -367,7 +364,7 @@ namespace NNReal
 
         public float GetAValue()
         {
-            if (PersistentValue != 0)
+            if (InputWeights.Count == 0)
             {
                 return PersistentValue;
             }
@@ -451,6 +448,7 @@ namespace NNReal
 
                 var worldPos = (inputNeuron.transform.position + transform.position)/2;
                 var screenPos = Camera.main.WorldToScreenPoint(worldPos);
+                screenPos.y = Screen.height - screenPos.y;
                 GUI.Label(new Rect(screenPos, Vector2.one*30), weight.W.ToString("0.00"));
             }
         }

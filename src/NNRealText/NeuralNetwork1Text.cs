@@ -199,14 +199,14 @@ namespace NNRealText
                 var input = kvp.Key;
                 var w = kvp.Value;
 
-                w.W = w.W + Alpha * Decision.Error * input.GetSumValue();
+                w.W = w.W + Alpha * Decision.Error * input.GetAValue();
             }
 
+            //prev layers, back to the first hidden one
+            for (int li = _neurons.Count - 2; li > 0; li--)
             {
-                //prev layer
-                var l = _neurons[_neurons.Count - 2];
-                // Only the last hidden layer is updated, using output weights already changed
-                // above.
+                var l = _neurons[li];
+                // Uses output weights already changed above.
                 foreach (var n in l)
                 {
                     float er = 0;
@@ -222,7 +222,7 @@ namespace NNRealText
                         var input = kvp.Key;
                         var w = kvp.Value;
 
-                        w.W = w.W + Alpha * n.Error * input.GetSumValue();
+                        w.W = w.W + Alpha * n.Error * input.GetAValue();
                     }
                 }
             }

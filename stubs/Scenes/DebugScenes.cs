@@ -105,7 +105,7 @@ namespace UnityStub
 			var nn = N(null, "NeuralNetworkRealText", 0, 0, 0).AddComponent<NNRealText.NeuralNetworkRealText>();
 			nn.Layers = new List<int> { 2, 4, 1 };
 			nn.Weights = new Vector2(-1, 1);
-			nn.Alpha = 0.5f;
+			nn.Alpha = 2;
 			nn.EnoughError = 0.015f;
 			nn.Epochs = 1000;
 		}
