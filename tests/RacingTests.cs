@@ -327,4 +327,18 @@ public class RacingTests
 		Assert.All(nodes.Where(r => r.Type == RacingNode.SpecialType.Chain), r =>
 			Assert.InRange((r.ProximityObjects[0].transform.GetChild(0).position - r.transform.position).magnitude, 0, Rc.ChainRadius));
 	}
+
+	// Fewer passive neurons than passive materials: a material's share of none is not batched (batching it threw).
+	[Fact]
+	public void Generate_FewerPassiveNeuronsThanPassiveMaterials_StillBuildsTheTrack()
+	{
+		Race(flyIn: false, setup: () => Play.Model.StateChanged.AddListener((o, n) =>
+		{
+			if (n == ScenarioState.Racing)
+				Rc.NumPassiveNeurons = 1;
+		}));
+		Assert.Equal("Finish", Rc.SegmentList.Last().name.Split('-')[2]);
+		Assert.NotNull(GameObject.Find("PassiveBatchParent"));
+		Assert.Null(GameObject.Find("passive_aBatchParent"));
+	}
 }

@@ -1306,7 +1306,7 @@ namespace R4
                             passiveNodes.RemoveAt(randomIndex);
                         }
 
-                        if (LODPassiveBatch)
+                        if (LODPassiveBatch && NonFlashingNodes.Count > 0)
                         {
                             var staticBatch = BatchByDistance(NonFlashingNodes, mat.name + "Batch", mat, pos, rot, null);
                             staticBatch.transform.parent = trows.transform;
