@@ -94,6 +94,7 @@ public class MetaPreviewEmotionIcon : AimHover
 		if (_img != null) {
 			_img.enabled = false;
 			_isShowed = false;
+			_inProgress = false;
 
 			// Collapses onto the icon's own position, the same point ShowPic grows from.
 			_img.transform.localPosition = transform.localPosition;

@@ -204,6 +204,24 @@ public class RacingTests
 		Assert.Equal("Confirm\n" + Racing.HardEmotion, Play.Text("RacingEmotionsRight/EndRacingButton/Text"));
 	}
 
+	// The preview icon deactivated while its picture grows (the brief after the ready trigger): once back, the gaze still
+	// opens the picture.
+	[Fact]
+	public void Job7_ThePreviewIconDeactivatedWhileItGrows_OpensAgainByGaze()
+	{
+		Race(flyIn: false);
+		Play.Until(() => Posted("ReadyGamePassed"));
+		Play.Do("wait 0.6");
+		var icon = GameObject.Find("RacingEmotionsLeft/EmotionWidget/Emotion");
+		var pic = GameObject.Find("RacingEmotionsLeft/EmotionWidget/EventPreviewPicture").GetComponent<UnityEngine.UI.RawImage>();
+		Assert.True(pic.enabled);
+		icon.SetActive(false);
+		icon.SetActive(true);
+		Assert.False(pic.enabled);
+		Play.Do("look RacingEmotionsLeft/EmotionWidget/Emotion", "wait 1");
+		Assert.True(pic.enabled);
+	}
+
 	// Track end: no emotion (the segments entered match the list); Confirm: a 3 s gaze on the collected easy emotion's
 	// button; droppers: the third one taken. The progress only grows meanwhile.
 	[Theory]
