@@ -235,6 +235,7 @@ public class TrackGenerator : MonoBehaviour
             cubicMesh = GenerateCubic(StartPos, cubicDestPoint);
         }
         MovementData.Clear();
+        _distance = 0;
         _tesselationCount = SliceTesselation;
         _tesselationCurrent = _tesselationCount + 1;
         _segmentSize = 360.0f / _tesselationCount;

@@ -273,7 +273,8 @@ public class RacingTests
 		Assert.Contains(Play.Logs, l => l.EndsWith("exec PCortex"));
 	}
 
-	// The track of the scene's generator, with or without the fly-in and the in-track cut scene.
+	// The track of the scene's generator, with or without the fly-in and the in-track cut scene; generated again, the same
+	// track is as long as before.
 	[Theory]
 	[InlineData(true, 3, true)]
 	[InlineData(false, 4, true)]
@@ -285,8 +286,17 @@ public class RacingTests
 		if (!cutscene)
 			pipe.CutsceneTracks.Clear();
 		pipe.SegmentCount = segments;
-		var mesh = pipe.GenerateSmooth(pipe.transform, flyIn ? Rc.PreSegmentCutsceneObj : null, flyIn, new Vector3(0, 0, 120))
-			.GetComponent<MeshFilter>().sharedMesh;
+		Func<Mesh> generate = () =>
+		{
+			UnityEngine.Random.InitState(segments);
+			return pipe.GenerateSmooth(pipe.transform, flyIn ? Rc.PreSegmentCutsceneObj : null, flyIn, new Vector3(0, 0, 120))
+				.GetComponent<MeshFilter>().sharedMesh;
+		};
+		generate();
+		float length = pipe.GetTrackLength();
+		var mesh = generate();
+		Assert.Equal(length, pipe.GetTrackLength());
+		Assert.Equal(length, pipe.MovementData.Last().Length);
 
 		Assert.All(mesh.triangles, i => Assert.InRange(i, 0, mesh.vertexCount - 1));
 		var points = pipe.MovementData;
