@@ -33,14 +33,14 @@ public class RacingTest : ActiveComponent {
         var d1 = new App.Models.Destiny();
         d1.Data = new DestinyData();
         d1.Data.Id = ev.Result1;
-        // These ids must not already be in DestiniesById, since Dictionary.Add throws on a
+        // Set by key, so a second start replaces the debug destinies instead of throwing on a
         // duplicate key.
-        _staticData.DestiniesById.Add(d1.Data.Id, d1.Data);
+        _staticData.DestiniesById[d1.Data.Id] = d1.Data;
 
         var d2 = new App.Models.Destiny();
         d2.Data = new DestinyData();
         d2.Data.Id = ev.Result2;
-        _staticData.DestiniesById.Add(d2.Data.Id, d2.Data);
+        _staticData.DestiniesById[d2.Data.Id] = d2.Data;
 
         _model.Stage.StartDestiny = d1;
 

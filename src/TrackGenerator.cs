@@ -413,6 +413,8 @@ public class TrackGenerator : MonoBehaviour
             generateStraight = !generateStraight;
         }
 
+        if (cubicMesh != null)
+            Destroy(cubicMesh);
         Mesh trackMesh = new Mesh();
         trackMesh.name = go;
         trackMesh.vertices = v.ToArray();
@@ -430,6 +432,8 @@ public class TrackGenerator : MonoBehaviour
 
         MeshFilter smoothTrackNodeMeshFilter = smoothTrackNode.GetComponent<MeshFilter>();
         MeshRenderer smoothTrackNodeMeshRenderer = smoothTrackNode.GetComponent<MeshRenderer>();
+        if (smoothTrackNodeMeshFilter.sharedMesh != null)
+            Destroy(smoothTrackNodeMeshFilter.sharedMesh);
         smoothTrackNodeMeshFilter.sharedMesh = trackMesh;
         smoothTrackNodeMeshRenderer.material = AssignedMaterial;
 
