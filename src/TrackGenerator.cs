@@ -235,6 +235,7 @@ public class TrackGenerator : MonoBehaviour
             cubicMesh = GenerateCubic(StartPos, cubicDestPoint);
         }
         MovementData.Clear();
+        _distance = 0;
         _tesselationCount = SliceTesselation;
         _tesselationCurrent = _tesselationCount + 1;
         _segmentSize = 360.0f / _tesselationCount;
@@ -412,6 +413,8 @@ public class TrackGenerator : MonoBehaviour
             generateStraight = !generateStraight;
         }
 
+        if (cubicMesh != null)
+            Destroy(cubicMesh);
         Mesh trackMesh = new Mesh();
         trackMesh.name = go;
         trackMesh.vertices = v.ToArray();
@@ -429,6 +432,8 @@ public class TrackGenerator : MonoBehaviour
 
         MeshFilter smoothTrackNodeMeshFilter = smoothTrackNode.GetComponent<MeshFilter>();
         MeshRenderer smoothTrackNodeMeshRenderer = smoothTrackNode.GetComponent<MeshRenderer>();
+        if (smoothTrackNodeMeshFilter.sharedMesh != null)
+            Destroy(smoothTrackNodeMeshFilter.sharedMesh);
         smoothTrackNodeMeshFilter.sharedMesh = trackMesh;
         smoothTrackNodeMeshRenderer.material = AssignedMaterial;
 

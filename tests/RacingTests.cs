@@ -204,6 +204,24 @@ public class RacingTests
 		Assert.Equal("Confirm\n" + Racing.HardEmotion, Play.Text("RacingEmotionsRight/EndRacingButton/Text"));
 	}
 
+	// The preview icon deactivated while its picture grows (the brief after the ready trigger): once back, the gaze still
+	// opens the picture.
+	[Fact]
+	public void Job7_ThePreviewIconDeactivatedWhileItGrows_OpensAgainByGaze()
+	{
+		Race(flyIn: false);
+		Play.Until(() => Posted("ReadyGamePassed"));
+		Play.Do("wait 0.6");
+		var icon = GameObject.Find("RacingEmotionsLeft/EmotionWidget/Emotion");
+		var pic = GameObject.Find("RacingEmotionsLeft/EmotionWidget/EventPreviewPicture").GetComponent<UnityEngine.UI.RawImage>();
+		Assert.True(pic.enabled);
+		icon.SetActive(false);
+		icon.SetActive(true);
+		Assert.False(pic.enabled);
+		Play.Do("look RacingEmotionsLeft/EmotionWidget/Emotion", "wait 1");
+		Assert.True(pic.enabled);
+	}
+
 	// Track end: no emotion (the segments entered match the list); Confirm: a 3 s gaze on the collected easy emotion's
 	// button; droppers: the third one taken. The progress only grows meanwhile.
 	[Theory]
@@ -255,7 +273,8 @@ public class RacingTests
 		Assert.Contains(Play.Logs, l => l.EndsWith("exec PCortex"));
 	}
 
-	// The track of the scene's generator, with or without the fly-in and the in-track cut scene.
+	// The track of the scene's generator, with or without the fly-in and the in-track cut scene; generated again, the same
+	// track is as long as before.
 	[Theory]
 	[InlineData(true, 3, true)]
 	[InlineData(false, 4, true)]
@@ -267,8 +286,17 @@ public class RacingTests
 		if (!cutscene)
 			pipe.CutsceneTracks.Clear();
 		pipe.SegmentCount = segments;
-		var mesh = pipe.GenerateSmooth(pipe.transform, flyIn ? Rc.PreSegmentCutsceneObj : null, flyIn, new Vector3(0, 0, 120))
-			.GetComponent<MeshFilter>().sharedMesh;
+		Func<Mesh> generate = () =>
+		{
+			UnityEngine.Random.InitState(segments);
+			return pipe.GenerateSmooth(pipe.transform, flyIn ? Rc.PreSegmentCutsceneObj : null, flyIn, new Vector3(0, 0, 120))
+				.GetComponent<MeshFilter>().sharedMesh;
+		};
+		generate();
+		float length = pipe.GetTrackLength();
+		var mesh = generate();
+		Assert.Equal(length, pipe.GetTrackLength());
+		Assert.Equal(length, pipe.MovementData.Last().Length);
 
 		Assert.All(mesh.triangles, i => Assert.InRange(i, 0, mesh.vertexCount - 1));
 		var points = pipe.MovementData;
@@ -326,5 +354,19 @@ public class RacingTests
 		Assert.Contains(nodes, r => r.Type == RacingNode.SpecialType.Simple && r.Transmitter != Transmitter.Dropper && r.GetComponent<AimTarget>().enabled);
 		Assert.All(nodes.Where(r => r.Type == RacingNode.SpecialType.Chain), r =>
 			Assert.InRange((r.ProximityObjects[0].transform.GetChild(0).position - r.transform.position).magnitude, 0, Rc.ChainRadius));
+	}
+
+	// Fewer passive neurons than passive materials: a material's share of none is not batched (batching it threw).
+	[Fact]
+	public void Generate_FewerPassiveNeuronsThanPassiveMaterials_StillBuildsTheTrack()
+	{
+		Race(flyIn: false, setup: () => Play.Model.StateChanged.AddListener((o, n) =>
+		{
+			if (n == ScenarioState.Racing)
+				Rc.NumPassiveNeurons = 1;
+		}));
+		Assert.Equal("Finish", Rc.SegmentList.Last().name.Split('-')[2]);
+		Assert.NotNull(GameObject.Find("PassiveBatchParent"));
+		Assert.Null(GameObject.Find("passive_aBatchParent"));
 	}
 }
