@@ -130,15 +130,20 @@ public class FoundationTests
 	}
 
 	[Fact]
-	public void StaticDataRejectsASecondUpdateAndUnknownDestinies()
+	public void StaticDataRejectsASecondUpdateAndSkipsUnknownDestinies()
 	{
 		Start();
 		var data = Program.LoadStaticData();
 		Assert.Throws<ArgumentException>(() => data.UpdateDataFormat());
 
 		var broken = JsonConvert.DeserializeObject<StaticData>(Resources.Load<TextAsset>("data").text, GlobalSettings.SerializerSettings);
-		broken.Events[0].RollDestinies.Add("nowhere");
-		Assert.Throws<KeyNotFoundException>(() => broken.UpdateDataFormat());
+		broken.Events[0].RollDestinies.Insert(0, "nowhere");
+		broken.UpdateDataFormat();
 		Assert.Contains("Error unknown destiny nowhere in event family1", Play.Logs);
+		Assert.False(broken.EventsByDestinies.ContainsKey("nowhere"));
+		Assert.Contains("family1", broken.EventsByDestinies[broken.Events[0].RollDestinies[1]]);
+		Assert.Equal(data.StagesById.Keys, broken.StagesById.Keys);
+		Assert.Equal(data.RacingConfigs2ById.Keys, broken.RacingConfigs2ById.Keys);
+		Assert.Equal("dlg_Enter1", broken.GetAssistantAction(AssistantEvent.Enter).StartId);
 	}
 }

@@ -71,9 +71,10 @@ namespace App.Data
 					{
 						if (!EventsByDestinies.ContainsKey(d))
 						{
-							// Logging does not stop the next line, so an unknown destiny id still
-							// throws KeyNotFoundException.
+							// An unknown destiny id is logged and skipped, so the tables below are
+							// still built.
 							Log.Error("unknown destiny {0} in event {1}", d, e.Id);
+							continue;
 						}
 						EventsByDestinies[d].TryAdd(e.Id);
 					}
