@@ -93,7 +93,7 @@ public class AssistantTests
 	}
 
 	[Fact]
-	public void SubtitlesShowEachDialogAndClearAfter()
+	public void SubtitlesShowEachDialogAndClearAfterUntilDestroyed()
 	{
 		Play.ToMainMenu();
 		Dialog good;
@@ -102,6 +102,13 @@ public class AssistantTests
 		Play.ViewModel.AssistantEvent.Invoke(AssistantEvent.FinalGood);
 		Assert.Contains("text SubtitlesText: " + good.en, Play.Do("wait 0.5", "show"));
 		Assert.DoesNotContain("SubtitlesText", Play.Do("wait 2", "show"));
+
+		// A destroyed view is no longer told of dialog changes.
+		var text = GameObject.Find("SubtitlesText").GetComponent<Text>();
+		Object.Destroy(GameObject.Find("SubtitlesView"));
+		Play.Do("wait 0.1");
+		Play.ViewModel.CurrentDialog = good;
+		Assert.Equal("", text.text);
 	}
 
 	[Theory]

@@ -22,6 +22,12 @@ namespace App.Views
             OnDialogChanged();
         }
 
+        // The view model outlives this view, so its listener goes with the view.
+        private void OnDestroy()
+        {
+            ActiveComponent._viewModel.DialogChanged.RemoveListener(OnDialogChanged);
+        }
+
         private void OnDialogChanged()
         {
             Dialog d = ActiveComponent._viewModel.CurrentDialog;
