@@ -222,6 +222,12 @@ namespace App.Controllers
 					{
 						yield return StartCoroutine(Wait(currentDialog.Duration));
 					}
+
+					// An interrupt ends the whole sequence here too.
+					if(_isInterrupted)
+					{
+						break;
+					}
 				}
 				else
 				{

@@ -170,6 +170,10 @@ namespace App.Views
         private void SetRandomRacingPreset()
         {
             string preset = string.Empty;
+
+            // Blocked after a critical situation until the final.
+            if (!_canSwitchArt)
+                return;
             
             if (_racingPoolIndex >= _racingPresetsPool.Count)
             {

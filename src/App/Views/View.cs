@@ -423,7 +423,8 @@ namespace App.Views
                 // Clearing the array makes this run once: later calls skip it, and the screen
                 // canvas is turned on only here.
                 FirstBlackScreenObjects = null;
-				_screenCanvas.enabled = true;
+				if ( _screenCanvas != null )
+					_screenCanvas.enabled = true;
             }
         }
 

@@ -328,6 +328,8 @@ namespace App.Views.Meta
 			// Alpha is set to zero at once, then raised to full over the given time.
 			_currentDestinyText.CrossFadeAlpha (0, 0, false);
 			_currentDestinyText.CrossFadeAlpha (1, time, false);
+			// The back text was left faded out by the previous change, so it is shown again first.
+			_currentDestinyTextBack.CrossFadeAlpha (1, 0, true);
 			_currentDestinyTextBack.CrossFadeAlpha (0, time, true);
 
 			yield return new WaitForSeconds (time);

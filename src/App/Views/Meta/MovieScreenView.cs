@@ -46,6 +46,7 @@ namespace App.Views.Meta
 			SetTexture1 (from);
 			SetTexture2 (to);
 			_lastText = to;
+			StopAllCoroutines ();
 			StartCoroutine (Switch (1));
 		}
 
@@ -61,8 +62,8 @@ namespace App.Views.Meta
 			const float target = 1f;
 			_blend = 0f;
 			SetBlend (_blend);
-			// A DrawSwitch started during a running switch resets _blend, and both coroutines then
-			// advance it.
+			// A DrawSwitch started during a running switch stops it first, so one coroutine
+			// advances _blend.
 			while (_blend != target) {
 				_blend = Mathf.MoveTowards (_blend, target, target / time * Time.deltaTime);
 				SetBlend (_blend);
