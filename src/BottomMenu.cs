@@ -63,7 +63,7 @@ public class BottomMenu : App.Views.BasicView
             }
         }
 
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < _btns.Count; i++)
             _btns[i].UpdateType(bottomMenuButtons[i]);
         Redraw();
         return _btns;

@@ -90,6 +90,17 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void OptionsAreSetUpWithABottomMenuObjectAbsentFromTheScene()
+	{
+		Play.ToMainMenu(Saved("{\"LaunchNumber\":4}"));
+		Object.Destroy(GameObject.Find("menu04"));
+		Play.Do("look menu05");
+		Assert.Equal("menu01 Back, menu03 ResetProgress", Slots());
+		// The four buttons found are redrawn: their labels show.
+		Assert.Contains("text Text: Back", Play.Do("show"));
+	}
+
+	[Fact]
 	public void DestinySelectionShowsLockedCubesAndStartsAnUnlockedOneAfterTheAssistant()
 	{
 		Play.ToMainMenu(Saved("{\"LaunchNumber\":1}"));
