@@ -69,7 +69,7 @@ public class InfoWidgetView : MonoBehaviour
         if (!_active) return;
         
         // Both counters reach their targets in roughly CountersFillingTime seconds.
-        _sv = UnityUtils.MoveTowards(_sv, SecondValue, Mathf.RoundToInt(Time.deltaTime * SecondValue / CountersFillingTime));
+        _sv = UnityUtils.MoveTowards(_sv, SecondValue, (long) System.Math.Round(Time.deltaTime * SecondValue / CountersFillingTime));
         _fv = Mathf.MoveTowards(_fv, this.FirstValue, Time.deltaTime * FirstValue / CountersFillingTime);
 
         FormattedText.text = string.Format(_pattern, Mathf.RoundToInt(_fv), _sv);

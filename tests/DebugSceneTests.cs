@@ -184,6 +184,20 @@ public class DebugSceneTests
 	}
 
 	[Fact]
+	public void InfoWidgetCountsOnThroughAFrameHitch()
+	{
+		Play.Boot("helpers");
+		var widget = Object.FindObjectOfType<InfoWidgetView>();
+		// The widget's own count, 86 billion in 3 s, and a frame of 0.1 s while counting.
+		widget.SecondValue = 86000L * 1000000;
+		widget.CountersFillingTime = 3;
+		var frame = Engine.FrameTime;
+		Engine.FrameTime = 0.1f;
+		try { Play.Do("wait 0.1"); } finally { Engine.FrameTime = frame; }
+		Assert.InRange(Play.Field<long>(widget, "_sv"), 2860000000L, 2880000000L);
+	}
+
+	[Fact]
 	public void RotationHelpersFollowTheHead()
 	{
 		Play.Boot("helpers");
