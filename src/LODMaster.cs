@@ -53,8 +53,9 @@ public class LODMaster : MonoBehaviour
 				var hi = lod.GetChild(0);
 				var lo = lod.GetChild(1);
 
-				// Distance is measured to the centre of the high-detail renderer's bounds.
-				Bounds bounds = hi.GetComponent<MeshRenderer>().bounds; 
+				// Distance is measured to the centre of the shown mesh's renderer bounds; an inactive
+				// renderer's bounds are empty, at the origin.
+				Bounds bounds = (hi.gameObject.activeSelf ? hi : lo).GetComponent<MeshRenderer>().bounds; 
 				var offset = (rpos - bounds.center);
 				var ho = hi.gameObject;
 				var low = lo.gameObject;

@@ -118,6 +118,21 @@ public class RacingTests
 		var from = Player.position;
 		Play.Do("wait 1");
 		Assert.Equal(Rc.RacingConfigA.Speed * Pipe.SegmentLength, (Player.position - from).magnitude, 0);
+
+		// On the way, each pair of detail levels shows its high one near the player and its low one far off.
+		var lods = UnityEngine.Object.FindObjectOfType<LODMaster>();
+		for (int s = 0; s < 15; s++)
+		{
+			Play.Do("wait 1");
+			foreach (var lod in lods.LODObjects.Where(o => o && o.activeInHierarchy).SelectMany(o => o.transform.Cast<Transform>()))
+			{
+				var hi = lod.GetChild(0).gameObject;
+				var shown = (hi.activeSelf ? hi : lod.GetChild(1).gameObject).GetComponent<MeshRenderer>();
+				float off = (shown.bounds.center - Player.position).magnitude - lods.SwitchDistance;
+				if (lod.gameObject.layer == lods.LODLayer && Math.Abs(off) > 5)
+					Assert.Equal(off < 0, hi.activeSelf);
+			}
+		}
 	}
 
 	[Fact]

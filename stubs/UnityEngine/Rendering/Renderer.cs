@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Renderer, MeshRenderer and TrailRenderer: material slots, flags and bounds; nothing is drawn.
+// Stand-in for the Unity engine's Renderer, MeshRenderer and TrailRenderer: material slots, flags and bounds (empty while off); nothing is drawn.
 namespace UnityEngine.Rendering
 {
     public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
@@ -38,6 +38,9 @@ namespace UnityEngine
         {
             get
             {
+                // A renderer switched off, or on an inactive object, has empty bounds at the origin.
+                if (!_enabled || !gameObject.activeInHierarchy)
+                    return new Bounds();
                 MeshFilter filter = GetComponent<MeshFilter>();
                 Bounds local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
                 Matrix4x4 m = transform.localToWorldMatrix;
