@@ -74,8 +74,11 @@ public class AimTarget : MonoBehaviour
 			_holdLength += Time.unscaledDeltaTime;
 			if (Progress >= 1)
             {
-                _holdLength = -1;
+                // Stopped at full progress, so it is not reported as interrupted; the reset progress
+                // is still reported.
                 StopActivation();
+                _holdLength = -1;
+                ActivationUpdated.Invoke(this);
                 ActivationCompleted.Invoke(this);
             }
             else

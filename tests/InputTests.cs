@@ -44,7 +44,14 @@ public class InputTests
 		Assert.True(MenuShown);
 		Assert.Contains("PostEvent GamePaused", AkSoundEngine.Calls);
 
+		// The completed dwell is reported as completed only, not as interrupted, and the reticle empties.
+		var dwell = "";
+		var resume = GameObject.Find("ResumeButton").GetComponent<AimTarget>();
+		resume.ActivationInterrupted.AddListener(t => dwell += " interrupted");
+		resume.ActivationCompleted.AddListener(t => dwell += " completed");
 		Play.Do("look ResumeButton");
+		Assert.Equal(" completed", dwell);
+		Assert.Equal(0, Camera.main.transform.Find("Reticle").GetComponent<Reticle>().Progress);
 		Assert.Equal(1, Time.timeScale);
 		Assert.False(Sound.IsPaused);
 		Assert.False(MenuShown);
