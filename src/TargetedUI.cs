@@ -126,7 +126,10 @@ public class
 
     void OnActivationStarted(AimTarget sender)
     {
-        _viewModel.UIActivationStarted.Invoke();
+        if (_viewModel != null)
+        {
+            _viewModel.UIActivationStarted.Invoke();
+        }
 
         if (_element != null)
         {
