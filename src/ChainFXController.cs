@@ -43,9 +43,9 @@ public class ChainFXController : MonoBehaviour
 		if (_progress >= _trajectoryLength)
 		{
 			ReachedEvent.Invoke(To, From.GetComponent<RacingNode>().Transmitter);
-			// Only ChainFX is destroyed; this component keeps updating and can fire again each
-			// frame.
+			// Only ChainFX is destroyed; this component stops updating, so it fires once.
 			Destroy(ChainFX);
+			enabled = false;
 			return;
 		}
 
