@@ -71,6 +71,9 @@ public class SceneFlash : MonoBehaviour {
     }
 
     public void BackAndForth(Transmitter t, float waitSec) {
+        if (!Cset)
+            return;
+
         var toIndex = 0;
         // Only presets 1 to 4 are searched, so Presets needs at least five entries. Index 0 means
         // no match and nothing is queued.
