@@ -65,7 +65,7 @@ public class FadeSphereController : MonoBehaviour
 			else if(_timer < 0)
 			{
 				_timer = 0;
-				_fadeSpeed = FadeSpeed;
+				_fadeSpeed = 1.0f/FadeSpeed;
 
 				if(DestroyAfterFadeOut)
 				{

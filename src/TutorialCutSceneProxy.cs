@@ -82,10 +82,10 @@ public class TutorialCutSceneProxy : ActiveComponent
         var go = Unity.Components.Scene.Scene.FindByName(objectName);
         _overtip = _view.ShowTransmitterOvertip(go, t, time).transform;
         _overtip.transform.position += Vector3.one * 10000;
-        StartCoroutine(FixOvertip());
+        StartCoroutine(FixOvertip(_overtip));
     }
 
-    IEnumerator FixOvertip()
+    IEnumerator FixOvertip(Transform overtip)
     {
         int frames = 5;
         while (frames > 0)
@@ -93,7 +93,7 @@ public class TutorialCutSceneProxy : ActiveComponent
             yield return new WaitForEndOfFrame();
             frames--;
         }
-        _overtip.transform.position -= Vector3.one * 10000;
+        overtip.transform.position -= Vector3.one * 10000;
     }
 
 
