@@ -126,8 +126,8 @@ namespace R4
             if (parent.gameObject.layer != _LODLayer)
                 return;
 
-            int num = Mathf.Min(_LODMaxLevels, parent.childCount);
-            for (int i = 0; i < num; ++i)
+            int levelCount = Mathf.Min(_LODMaxLevels, parent.childCount);
+            for (int i = 0; i < levelCount; ++i)
             {
                 var child = parent.GetChild(i);
                 var childGO = child.gameObject;
@@ -196,8 +196,8 @@ namespace R4
             if (parent.gameObject.layer != _LODLayer)
                 return;
 
-            int num = Mathf.Min(_LODMaxLevels, parent.childCount);
-            for (int i = 0; i < num; ++i)
+            int levelCount = Mathf.Min(_LODMaxLevels, parent.childCount);
+            for (int i = 0; i < levelCount; ++i)
             {
                 var child = parent.GetChild(i);
                 var childGO = child.gameObject;
@@ -219,8 +219,8 @@ namespace R4
             if (parent.gameObject.layer != _LODLayer)
                 return;
 
-            int num = Mathf.Min(_LODMaxLevels, parent.childCount);
-            for (int i = 0; i < num; ++i)
+            int levelCount = Mathf.Min(_LODMaxLevels, parent.childCount);
+            for (int i = 0; i < levelCount; ++i)
             {
                 Transform child = parent.GetChild(i);
 
@@ -240,8 +240,8 @@ namespace R4
             if (parent.gameObject.layer != _LODLayer)
                 return;
 
-            int num = Mathf.Min(_LODMaxLevels, parent.childCount);
-            for (int i = 0; i < num; ++i)
+            int levelCount = Mathf.Min(_LODMaxLevels, parent.childCount);
+            for (int i = 0; i < levelCount; ++i)
             {
                 Transform child = parent.GetChild(i);
 
@@ -472,8 +472,7 @@ namespace R4
             collider.transform.localRotation = Quaternion.identity;
             collider.transform.localScale = Vector3.one;
             go.transform.position = inputTarget + Vector3.forward * ReadyGameDistance;
-            var cbw = go.AddComponent<ColliderScript>();
-            cbw.TriggerEnter.AddListener(OnReadyGamePassed);
+            go.AddComponent<ColliderScript>().TriggerEnter.AddListener(OnReadyGamePassed);
 
             // Only the first segment, or the first two, starts active. The others are shown as the
             // player advances.
@@ -661,11 +660,11 @@ namespace R4
 
             if (rn.Type == RacingNode.SpecialType.Grelka)
             {
-                var trows = rn.gameObject.transform.parent;
-                int num = Mathf.Min(_LODMaxLevels, trows.childCount);
-                for (int i = 0; i < num; ++i)
+                var lodGroup = rn.gameObject.transform.parent;
+                int levelCount = Mathf.Min(_LODMaxLevels, lodGroup.childCount);
+                for (int i = 0; i < levelCount; ++i)
                 {
-                    var childGO = trows.GetChild(i).gameObject;
+                    var childGO = lodGroup.GetChild(i).gameObject;
                     childGO.GetComponent<RacingNode>().Type = RacingNode.SpecialType.Simple;
                 }
 
@@ -699,11 +698,11 @@ namespace R4
 
             if (shotFX != null)
             {
-                GameObject obj = GameObject.Instantiate(shotFX);
+                GameObject shot = GameObject.Instantiate(shotFX);
 
                 // The effect is placed 3 units from the neuron, on the side facing the aim
                 // watcher.
-                obj.transform.position = rn.transform.position -
+                shot.transform.position = rn.transform.position -
                     (rn.transform.position - _aimWatcher.transform.position).normalized * 3;
             }
             else
@@ -755,11 +754,11 @@ namespace R4
             Vector3 normal = cd.Normal;
             var rot = Quaternion.LookRotation(tan, normal);
 
-            var trows = new GameObject();
-            trows.name = "Segment-" + segCount + "-" + segType.ToString();
-            trows.transform.position = Vector3.zero;
-            trows.transform.rotation = Quaternion.identity;
-            _segBatches.Add(trows);
+            var segmentRoot = new GameObject();
+            segmentRoot.name = "Segment-" + segCount + "-" + segType.ToString();
+            segmentRoot.transform.position = Vector3.zero;
+            segmentRoot.transform.rotation = Quaternion.identity;
+            _segBatches.Add(segmentRoot);
 
             if (segType == SegmentType.Special)
             {
@@ -783,7 +782,7 @@ namespace R4
                         _endObject = GameObject.Instantiate(EndTrackObject);
                         _endObject.transform.rotation *= rot;
                         _endObject.transform.position = pos + normal.normalized * (-_movementHeight);
-                        _endObject.transform.parent = trows.transform;
+                        _endObject.transform.parent = segmentRoot.transform;
                     }
                 }
                 else
@@ -799,9 +798,9 @@ namespace R4
                             cutsceneGO.transform.localPosition = Vector3.zero;
                             cutsceneGO.transform.localRotation = rot * rotShift;
                             cutsceneGO.transform.localPosition = pos;
-                            cutsceneGO.transform.parent = trows.transform;
+                            cutsceneGO.transform.parent = segmentRoot.transform;
                         }
-                        return trows;
+                        return segmentRoot;
                     }
                     else
                     {
@@ -814,9 +813,9 @@ namespace R4
                                 GameObject.Destroy(flight2GO.transform.GetChild(0).transform.gameObject);
                                 flight2GO.transform.position = pos;
                                 flight2GO.transform.rotation = rot;
-                                flight2GO.transform.parent = trows.transform;
+                                flight2GO.transform.parent = segmentRoot.transform;
                             }
-                            return trows;
+                            return segmentRoot;
                         }
                         else
                         {
@@ -827,14 +826,14 @@ namespace R4
                                     var envGO = GameObject.Instantiate(FlightEnv);
                                     envGO.transform.position = pos;
                                     envGO.transform.rotation = rot;
-                                    envGO.transform.parent = trows.transform;
+                                    envGO.transform.parent = segmentRoot.transform;
                                     var colliders = envGO.GetComponentsInChildren<ColliderScript>();
                                     foreach (var col in colliders)
                                     {
                                         col.TriggerEnter.AddListener(OnStartFlightCollision);
                                     }
                                 }
-                                return trows;
+                                return segmentRoot;
                             }
                         }
                     }
@@ -891,7 +890,7 @@ namespace R4
             GameObject neurons = GameObject.Instantiate(modelList[ri]);
             neurons.name = modelList[ri].name + "__" + _neuronsCount++;
             neurons.transform.position = Vector3.zero;
-            neurons.transform.parent = trows.transform;
+            neurons.transform.parent = segmentRoot.transform;
             var firstPulsar = neurons.GetComponent<Pulsar>();
             GameObject LODs = null;
             if (modelListLOD != null && ri < modelListLOD.Count)
@@ -899,7 +898,7 @@ namespace R4
                 LODs = GameObject.Instantiate(modelListLOD[ri]);
                 LODs.name = modelListLOD[ri].name + "__" + _neuronsCount++;
                 LODs.transform.position = Vector3.zero;
-                LODs.transform.parent = trows.transform;
+                LODs.transform.parent = segmentRoot.transform;
             }
 
             GameObject env = null;
@@ -909,7 +908,7 @@ namespace R4
                 env = GameObject.Instantiate(envPrefab);
                 env.name = envPrefab.name + "__" + _neuronsCount++;
                 env.transform.position = Vector3.zero;
-                env.transform.parent = trows.transform;
+                env.transform.parent = segmentRoot.transform;
             }
 
             List<Transform> passiveNodes = new List<Transform>();
@@ -924,7 +923,7 @@ namespace R4
                 if (passiveNodes.Count > 0)
                 {
                     var batched = BatchByDistance(passiveNodes, "NonPlayableBatch", null, pos, rot, LODs);
-                    batched.transform.parent = trows.transform;
+                    batched.transform.parent = segmentRoot.transform;
                     if (_LODMaster)
                     {
                         _LODMaster.LODObjects.Add(batched);
@@ -941,11 +940,11 @@ namespace R4
                 {
                     var child = neurons.transform.GetChild(i);
 
-                    var fi = child.GetComponent<MeshRenderer>();
-                    if (fi)
+                    var meshRenderer = child.GetComponent<MeshRenderer>();
+                    if (meshRenderer)
                     {
-                        fi.useLightProbes = false;
-                        fi.reflectionProbeUsage = UnityEngine.Rendering.ReflectionProbeUsage.Off;
+                        meshRenderer.useLightProbes = false;
+                        meshRenderer.reflectionProbeUsage = UnityEngine.Rendering.ReflectionProbeUsage.Off;
                     }
 
                     // A child whose name holds "_active" and splits into more than two parts on
@@ -1019,10 +1018,10 @@ namespace R4
                     List<Transform> proximityNodes = new List<Transform>();
                     // Dropper targets are never made chain roots.
                     var chainIndices = GetShuffledList(createdNodes, Transmitter.Dropper);
-                    var num = Mathf.Min(Mathf.RoundToInt(rcfg.NumChains), chainIndices.Count);
+                    var chainCount = Mathf.Min(Mathf.RoundToInt(rcfg.NumChains), chainIndices.Count);
                     var ii = 0;
                     var count = chainIndices.Count;
-                    for (int i = 0; i < num; ++i)
+                    for (int i = 0; i < chainCount; ++i)
                     {
                         if (i >= count)
                         {
@@ -1154,7 +1153,7 @@ namespace R4
                     }
 
                     createdNodes.AddRange(proximityNodes);
-                    var LODparent = CreateLODObject(neurons.name, createdNodes, LODs, trows, null, true);
+                    var LODparent = CreateLODObject(neurons.name, createdNodes, LODs, segmentRoot, null, true);
                     if (_LODMaster)
                     {
                         _LODMaster.LODObjects.Add(LODparent);
@@ -1173,23 +1172,23 @@ namespace R4
                                 var grellkaNode2 = grelka2.GetComponent<RacingNode>();
                                 if (grellkaNode1 && grellkaNode1.Type == RacingNode.SpecialType.Grelka)
                                 {
-                                    var chainGO = GameObject.Instantiate(GrelkaNeuronFX);
-                                    var psys = chainGO.GetComponent<ParticleSystem>();
+                                    var fxGO = GameObject.Instantiate(GrelkaNeuronFX);
+                                    var psys = fxGO.GetComponent<ParticleSystem>();
                                     if (psys)
                                     {
                                         var shape = psys.shape;
                                         shape.radius = grellkaNode1.GetRadius() * GrelkaNeuronFXScale;
                                     }
 
-                                    chainGO.name = neuronRoot.name + "_FX";
-                                    chainGO.transform.parent = neuronRoot;
-                                    chainGO.transform.localPosition = grelka1.transform.position;
-                                    chainGO.transform.localRotation = grelka1.transform.rotation;
+                                    fxGO.name = neuronRoot.name + "_FX";
+                                    fxGO.transform.parent = neuronRoot;
+                                    fxGO.transform.localPosition = grelka1.transform.position;
+                                    fxGO.transform.localRotation = grelka1.transform.rotation;
 
                                     // The grelka effect is shared by both detail levels in the
                                     // same way.
-                                    grellkaNode1.SharedObjects.Add(chainGO);
-                                    grellkaNode2.SharedObjects.Add(chainGO);
+                                    grellkaNode1.SharedObjects.Add(fxGO);
+                                    grellkaNode2.SharedObjects.Add(fxGO);
                                 }
                             }
                         }
@@ -1309,7 +1308,7 @@ namespace R4
                         if (LODPassiveBatch && NonFlashingNodes.Count > 0)
                         {
                             var staticBatch = BatchByDistance(NonFlashingNodes, mat.name + "Batch", mat, pos, rot, null);
-                            staticBatch.transform.parent = trows.transform;
+                            staticBatch.transform.parent = segmentRoot.transform;
                         }
                     }
                 }
@@ -1320,7 +1319,7 @@ namespace R4
                 if (passiveNodes.Count > 0)
                 {
                     var staticBatch = BatchByDistance(passiveNodes, "PassiveBatch", null, pos, rot, LODs);
-                    staticBatch.transform.parent = trows.transform;
+                    staticBatch.transform.parent = segmentRoot.transform;
                     if (_LODMaster)
                     {
                         _LODMaster.LODObjects.Add(staticBatch);
@@ -1352,7 +1351,7 @@ namespace R4
                 }
             }
 
-            return trows;
+            return segmentRoot;
         }
 
         /// <summary>
@@ -1436,9 +1435,8 @@ namespace R4
                         }
 
                         lod_obj.name += "LOD";
-                        var go2 = lod_obj.gameObject;
                         // The low-detail copy starts inactive.
-                        go2.SetActive(false);
+                        lod_obj.gameObject.SetActive(false);
                         if (activeLODs)
                         {
                             var neuron = obj.GetComponent<RacingNode>();
@@ -1663,20 +1661,20 @@ namespace R4
 
                 if (minSegment)
                 {
-                    Transform cutscene = null;
-                    Transform go = null;
+                    Transform firstChild = null;
+                    Transform secondChild = null;
                     if (minSegment.transform.childCount > 0)
                     {
-                        cutscene = minSegment.transform.GetChild(0);
+                        firstChild = minSegment.transform.GetChild(0);
                     }
                     if (minSegment.transform.childCount > 1)
                     {
-                        go = minSegment.transform.GetChild(1);
+                        secondChild = minSegment.transform.GetChild(1);
                     }
 
-                    if (cutscene && go)
+                    if (firstChild && secondChild)
                     {
-                        fpsInfo.FPS.text = minfFPS.ToString("0.0") + " (" + cutscene.name + "/" + go.name + ")";
+                        fpsInfo.FPS.text = minfFPS.ToString("0.0") + " (" + firstChild.name + "/" + secondChild.name + ")";
                         fpsInfo.FPS.color = Color.yellow;
                         fpsInfo.FPS.fontSize /= 2;
                         fpsInfo._enabled = false;
@@ -1704,8 +1702,7 @@ namespace R4
             float relativeDist = (pos - a.Pos).magnitude;
             float liftw = _pipe.SegmentLength / distance;
             float w = relativeDist / distance;
-            float angedSpeed = Time.deltaTime * liftw * Speed * a.Speed;
-            w += angedSpeed;
+            w += Time.deltaTime * liftw * Speed * a.Speed;
 
             if (w >= 1)
             {
