@@ -101,23 +101,23 @@ public class TrackGenerator : MonoBehaviour
 
         if (ShowMovementPoints)
         {
-            string go;
+            string markerName;
             GameObject f;
             Material material;
             float _lineSegLength;
 
-            go = "MP_" + _tesselationCurrent;
+            markerName = "MP_" + _tesselationCurrent;
             f = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-            f.name = go;
+            f.name = markerName;
             f.transform.position = p;
             f.transform.localScale = Vector3.one * 0.1f;
             material = f.GetComponent<MeshRenderer>().sharedMaterial;
 
             //Draw tangents as lines
             _lineSegLength = 0.25f;
-            go = "TV_" + _tesselationCurrent;
+            markerName = "TV_" + _tesselationCurrent;
             f = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            f.name = go;
+            f.name = markerName;
             f.transform.rotation = Quaternion.LookRotation(vn, vt);
             f.transform.position = p + vt * _lineSegLength;
             f.transform.localScale = new Vector3(0.1f, _lineSegLength, 0.1f);
@@ -126,9 +126,9 @@ public class TrackGenerator : MonoBehaviour
 
             //Draw normals as lines
             _lineSegLength = 0.25f;
-            go = "NV_" + _tesselationCurrent;
+            markerName = "NV_" + _tesselationCurrent;
             f = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            f.name = go;
+            f.name = markerName;
             f.transform.rotation = Quaternion.LookRotation(vt, vn);
             f.transform.position = p + vn * _lineSegLength;
             f.transform.localScale = new Vector3(0.1f, _lineSegLength, 0.1f);
@@ -173,7 +173,7 @@ public class TrackGenerator : MonoBehaviour
         Vector3 P1 = from + new Vector3(0, 0, z);
         Vector3 P2 = to + new Vector3(0, 0, -z);
         Vector3 P3 = to;
-        string go = TrackName;
+        string trackName = TrackName;
         List<Vector3> v = new List<Vector3>();
         List<Vector3> n = new List<Vector3>();
         List<Vector4> t = new List<Vector4>();
@@ -239,7 +239,7 @@ public class TrackGenerator : MonoBehaviour
         _tesselationCount = SliceTesselation;
         _tesselationCurrent = _tesselationCount + 1;
         _segmentSize = 360.0f / _tesselationCount;
-        string go = TrackName;
+        string trackName = TrackName;
         List<Vector3> v = new List<Vector3>();
         List<Vector3> n = new List<Vector3>();
         List<Vector2> u = new List<Vector2>();
@@ -296,8 +296,7 @@ public class TrackGenerator : MonoBehaviour
                     {
                         if (i + 1 < meshes.Count)
                         {
-                            var curveTypeNext = meshes[i + 1].Type;
-                            type = curveTypeNext;
+                            type = meshes[i + 1].Type;
                             speed = 0;
                         }
                         else
@@ -416,16 +415,16 @@ public class TrackGenerator : MonoBehaviour
         if (cubicMesh != null)
             Destroy(cubicMesh);
         Mesh trackMesh = new Mesh();
-        trackMesh.name = go;
+        trackMesh.name = trackName;
         trackMesh.vertices = v.ToArray();
         trackMesh.normals = n.ToArray();
         trackMesh.uv = u.ToArray();
         trackMesh.triangles = t.ToArray();
 
-        GameObject smoothTrackNode = GameObject.Find(go);
+        GameObject smoothTrackNode = GameObject.Find(trackName);
         if (smoothTrackNode == null)
         {
-            smoothTrackNode = new GameObject(go);
+            smoothTrackNode = new GameObject(trackName);
             smoothTrackNode.AddComponent<MeshFilter>();
             smoothTrackNode.AddComponent<MeshRenderer>();
         }
