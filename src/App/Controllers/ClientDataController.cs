@@ -21,8 +21,7 @@ namespace App.Controllers
 				try
 				{
 					Log.Debug("loaded: {0}", json);
-					var model = JsonConvert.DeserializeObject<PersistentModel>(json, GlobalSettings.SerializerSettings);
-					return model;
+					return JsonConvert.DeserializeObject<PersistentModel>(json, GlobalSettings.SerializerSettings);
 				}
 				catch
 				{

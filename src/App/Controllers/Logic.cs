@@ -166,16 +166,13 @@ namespace App.Controllers
 
 		public static void MarkEventAsRolled(MetaEvent ev)
 		{
-			string id = ev.Data.Id;
-
-			_model.UsedEvents.TryAdd (id);
+			_model.UsedEvents.TryAdd (ev.Data.Id);
 		}
 		
 		public static void CreateAndRegisterStage(DestinyData data)
 		{
 			Stage s = new Stage();
-			Destiny stageDest = GetOrCreateDestiny(data);
-			s.StartDestiny = stageDest;
+			s.StartDestiny = GetOrCreateDestiny(data);
 
 			_model.Stages.Add(s);
 		}
@@ -303,9 +300,7 @@ namespace App.Controllers
 		{
 			Emotion hardEmotion = GetHardEmotion (s);
 			
-			hardEmotion = s.Event.Data.Emotions[0] == hardEmotion ? s.Event.Data.Emotions[1] : s.Event.Data.Emotions[0];
-			
-			return hardEmotion;
+			return s.Event.Data.Emotions[0] == hardEmotion ? s.Event.Data.Emotions[1] : s.Event.Data.Emotions[0];
 		}
 		
 		/// <summary>
@@ -425,15 +420,15 @@ namespace App.Controllers
 		
 		public static void AddDestinyFlag (DestinyData dest, DestinyStatus flag)
 		{
-			DestinyStatus prev = GetDestinyFlags (dest);
-			prev = prev.Add (flag);
+			DestinyStatus flags = GetDestinyFlags (dest);
+			flags = flags.Add (flag);
 
 			// Add is used only while no flag is set at all, meaning the key is absent; otherwise
 			// the entry is overwritten.
-			if (prev == DestinyStatus.None) {
-				_model.PersistentModel.Destinies.Add (dest.Id, prev);
+			if (flags == DestinyStatus.None) {
+				_model.PersistentModel.Destinies.Add (dest.Id, flags);
 			} else {
-				_model.PersistentModel.Destinies[dest.Id] = prev;
+				_model.PersistentModel.Destinies[dest.Id] = flags;
 			}
 			
 			Controller.UpdateSaves ();
@@ -464,13 +459,13 @@ namespace App.Controllers
 
 		public static string GetResultDestId (MetaEvent ev, int emotionIndex)
 		{
-			string text = ev.Data.Result1;
+			string destId = ev.Data.Result1;
 
 			if (emotionIndex == 1) {
-				text = ev.Data.Result2;
+				destId = ev.Data.Result2;
 			}
 
-			return text;
+			return destId;
 		}
 		
 		public static bool IsOverDroppers()

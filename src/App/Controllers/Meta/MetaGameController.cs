@@ -254,9 +254,7 @@ namespace App.Controllers.Meta
 
 			// An empty pool means every matching event was used or locked.
 			if (rolledData == null) {
-				string err = "all events are already rolled";
-				
-				throw new InvalidDataException (err);
+				throw new InvalidDataException ("all events are already rolled");
 			}
 
 			MetaEvent rolled = new MetaEvent ();
