@@ -265,7 +265,7 @@ namespace App.Controllers
 		}
 
 		public void RestartApp (bool gameEnded) {
-			StartCoroutine((RestartAppInner()));
+			StartCoroutine(RestartAppInner());
 		}
 
 		IEnumerator RestartAppInner () {

@@ -241,7 +241,7 @@ namespace App.Controllers
 						if(_isInterrupted)
 						{
 							// The fade lasts 0.8 s but only 0.4 s is waited before leaving.
-							clip.FadeOut(0.8f);
+							clip.FadeOut(SoundConfig.FadeOut);
 							yield return new WaitForSeconds(0.4f);
 							
 							Log.Debug("dialog {0} was interrupted", currentDialog.Id);
