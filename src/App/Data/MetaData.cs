@@ -84,22 +84,20 @@ namespace App.Data
 		public void Fill()
 		{
 			Values.Clear();
-			var fs = typeof(RacingObjectDistribution).GetFields();
-			foreach (var f in fs)
+			foreach (var f in typeof(RacingObjectDistribution).GetFields())
 			{
 				var type = RacingObjectType.None;
-				var parsed = false;
+				var parseFailed = false;
 				try
 				{
 					type = (RacingObjectType) Enum.Parse(typeof(RacingObjectType), f.Name, true);
 				}
 				catch
 				{
-					// Despite its name, this flag is true when the parse failed.
-					parsed = true;
+					parseFailed = true;
 				}
 
-				if (!parsed)
+				if (!parseFailed)
 				{
 					Values.Add(type,(float)f.GetValue(this)/100f);
 				}

@@ -1,4 +1,5 @@
 using App.Data;
+using App.Models;
 using System;
 using Unity.Components.Scene;
 using UnityEngine;
@@ -43,9 +44,9 @@ namespace App.Views
                 return;
             var scale = VRSwitcher.Instance.HeadScale;
             if (_viewModel.IsTargetRaycasted)
-                _reticle.SetTarget(_viewModel.AimRay, Mathf.Clamp(_viewModel.AimRayLength - scale * 0.25f, scale * 1f, scale * 10f));
+                _reticle.SetTarget(_viewModel.AimRay, Mathf.Clamp(_viewModel.AimRayLength - scale * ViewModel.OFFSET_DISTANCE, scale * ViewModel.MIN_DISTANCE, scale * ViewModel.MAX_DISTANCE));
             else
-                _reticle.SetDistance(1 * scale);
+                _reticle.SetDistance(ViewModel.DEFAULT_DISTANCE * scale);
         }
 
         private void Update()
@@ -59,8 +60,7 @@ namespace App.Views
 
         private void UpdateTargetProgress(float value)
         {
-            float fixedValue = Mathf.Clamp01(value);
-            _reticle.Progress = fixedValue;
+            _reticle.Progress = Mathf.Clamp01(value);
         }
     }
 }
