@@ -45,16 +45,16 @@ namespace App.Views
             Log.Debug("launch number {0}", ActiveComponent._model.PersistentModel.LaunchNumber.ToString());
             
             // On a first session both side slots offer the tutorial; later the right one opens the options.
-            var b1 = BottomMenuButton.ReplayTutorial;
-            var b2 = isFirstSession ? BottomMenuButton.ReplayTutorial : BottomMenuButton.Options;
+            var leftButton = BottomMenuButton.ReplayTutorial;
+            var rightButton = isFirstSession ? BottomMenuButton.ReplayTutorial : BottomMenuButton.Options;
             
             // Five slot order; None leaves a slot empty.
             _menu.Rebind3DUI(
-                b1, 
+                leftButton, 
                 BottomMenuButton.None, 
                 BottomMenuButton.Start, 
                 BottomMenuButton.None, 
-                b2
+                rightButton
                 );
         }
     }

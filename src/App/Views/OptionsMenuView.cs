@@ -48,13 +48,12 @@ namespace App.Views
 
 			MovieScreenView.SwitchMovieScreen (false);
 
-			var b = BottomMenuButton.None;
 			// Back goes in the first slot and Reset Progress in the third. RestorePurchases is
 			// handled but is not bound here.
 			_menu.Rebind3DUI (BottomMenuButton.Back,
 				BottomMenuButton.None, BottomMenuButton.ResetProgress,
 				BottomMenuButton.None,
-				b);
+				BottomMenuButton.None);
 		}
 	}
 }

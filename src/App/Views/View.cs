@@ -389,17 +389,14 @@ namespace App.Views
 			if ( Input.GetKeyDown( KeyCode.F6 ) )
 				if ( _helmet != null )
 				{
-					var v = !_helmet.enabled;
-					_helmet.enabled = v;
+					_helmet.enabled = !_helmet.enabled;
 					Log.Debug("helmet switch: {0}", _helmet.enabled);
 				}
 		}
 
         public Color GetTransmitterColor(Transmitter e)
         {
-            var c = ColorsConfig.GetTransmitterColor(e);
-
-            return c;
+            return ColorsConfig.GetTransmitterColor(e);
         }
 
         public Color GetUITransmitterColor(Transmitter e)

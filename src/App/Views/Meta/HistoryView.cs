@@ -34,7 +34,7 @@ namespace App.Views.Meta
             _items[0] = _h1;
             
             for (int i = 1; i < _items.Length; i++)
-                _items[i] = ((HistoryItemView) _h1.CloneUIElement()).GetComponent<HistoryItemView>();
+                _items[i] = _h1.CloneUIElement().GetComponent<HistoryItemView>();
 
             foreach (var item in _items)
                 item.Init();
@@ -69,7 +69,7 @@ namespace App.Views.Meta
             
             for (int i = 0; i < _items.Length; i++)
             {
-                bool disable = false;
+                bool shown = false;
                 // Only stages with a result get a card; the rest stay hidden.
                 if (i < actual_stages)
                 {
@@ -77,7 +77,7 @@ namespace App.Views.Meta
 
                     if (s.ResultDestiny != null)
                     {
-                        disable = true;
+                        shown = true;
                         _items[i].Enable();
 
                         _items[i].Redraw(s, i + 1, ActiveComponent._model.ComplexitySet.Stages.Count);
@@ -86,7 +86,7 @@ namespace App.Views.Meta
                     }
                 }
 
-                if (!disable)
+                if (!shown)
                     _items[i].Disable();
             }
 

@@ -115,7 +115,7 @@ namespace App.Views.Meta
 				BottomMenuButton.Continue);
 		}
 
-		private void ToMetaEventBtns (bool t = false)
+		private void ToMetaEventBtns (bool showIntro = false)
 		{
 			// On the very first tutorial launch the SelectOtherDest slot is left empty, so only Start
 			// can be chosen.
@@ -190,12 +190,12 @@ namespace App.Views.Meta
 
 			// Counts stages that have a racing result. Fewer than the planned count gives "Early
 			// Final"; for example 2 of 3 shows "Early Final" and 3 of 3 shows "Final".
-			var eat = 0;
-			foreach (var stageType in ActiveComponent._model.Stages) {
-				if (stageType.RacingResult != null)
-					eat++;
+			var racedStages = 0;
+			foreach (var stage in ActiveComponent._model.Stages) {
+				if (stage.RacingResult != null)
+					racedStages++;
 			}
-			_metaCounter.text = eat < ActiveComponent._model.ComplexitySet.Stages.Count
+			_metaCounter.text = racedStages < ActiveComponent._model.ComplexitySet.Stages.Count
 				? "Early Final"
 				: "Final";
 			_metaCounter.enabled = true;

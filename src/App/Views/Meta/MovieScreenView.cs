@@ -29,29 +29,29 @@ namespace App.Views.Meta
 
 		public void Draw (Texture tex)
 		{
-			SetTexture1 (tex);
+			SetFromTexture (tex);
 			SetBlend (0);
 
 			// Remembered so that a later DrawSwitchFromLast can blend from it.
-			_lastText = tex;
+			_lastTexture = tex;
 		}
 
 		public void DrawSwitchFromLast (Texture to)
 		{
-			DrawSwitch (_lastText, to);
+			DrawSwitch (_lastTexture, to);
 		}
 
 		public void DrawSwitch (Texture from, Texture to)
 		{
-			SetTexture1 (from);
-			SetTexture2 (to);
-			_lastText = to;
+			SetFromTexture (from);
+			SetToTexture (to);
+			_lastTexture = to;
 			StopAllCoroutines ();
 			StartCoroutine (Switch (1));
 		}
 
 		private float _blend;
-		private Texture _lastText;
+		private Texture _lastTexture;
 
 		/// <summary>
 		/// Moves _Blend from 0 to 1 over the given time. MoveTowards lands exactly on the target,
@@ -71,12 +71,12 @@ namespace App.Views.Meta
 			}
 		}
 
-		private void SetTexture1 (Texture t)
+		private void SetFromTexture (Texture t)
 		{
 			MovieScreen.material.mainTexture = t;
 		}
 
-		private void SetTexture2 (Texture t)
+		private void SetToTexture (Texture t)
 		{
 			MovieScreen.material.SetTexture ("_MainTex2", t);
 		}
