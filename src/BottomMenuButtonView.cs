@@ -51,9 +51,9 @@ public class BottomMenuButtonView : BasicView
         // Before OnInit, _target is null, so only the type is stored and the duration stays unset.
         if (_target != null)
         {
-            float duration = 1f;
+            float duration = AimTarget.DEFAULT_ACTIVATION_TIME;
             if (LongActivationTime.Contains(_type))
-                duration = 3f;
+                duration = AimTarget.LONG_ACTIVATION_TIME;
             _target.AimTarget.ActivationDuration = duration;
         }
     }
