@@ -186,9 +186,9 @@ public class AssistantProxy : ActiveComponent
 	{
 		// TryAdd is true only on first sight, so overtips show once per state outside the
 		// tutorial.
-		bool showed = _showedTransmitters.TryAdd(t);
+		bool isFirstSight = _showedTransmitters.TryAdd(t);
 
-		if (showed || Logic.IsTutorial())
+		if (isFirstSight || Logic.IsTutorial())
 			_view.ShowSingleOvertip(go, App.Views.View.GetTransmitterText(t));
 	}
 

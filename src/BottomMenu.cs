@@ -53,8 +53,8 @@ public class BottomMenu : App.Views.BasicView
                     Destroy(bottomMenuButtonView);
                 }
             _btns.Clear();
-            var go = Get3DButtons(1, 5);
-            foreach (var buttonGO in go)
+            var buttonObjects = Get3DButtons(1, 5);
+            foreach (var buttonGO in buttonObjects)
             {
                 var btn = Scene.Create<BottomMenuButtonView>(buttonGO);
                 btn.Init();
@@ -86,9 +86,9 @@ public class BottomMenu : App.Views.BasicView
         return res;
     }
 
-    private void OnButtonClicked(BottomMenuButton s, BottomMenuButtonView sender)
+    private void OnButtonClicked(BottomMenuButton type, BottomMenuButtonView sender)
     {
-        OnSelected.Invoke(s);
+        OnSelected.Invoke(type);
     }
 
     public void Redraw()

@@ -19,13 +19,13 @@ public class ColorsViewConfig : MonoBehaviour
     public Color TrophyVacantColor;
     public Color TrophyNoneColor;
 
-    private Dictionary<Transmitter, TransmitterColorPair> _transmitter = new Dictionary<Transmitter, TransmitterColorPair>();
+    private Dictionary<Transmitter, TransmitterColorPair> _pairsByTransmitter = new Dictionary<Transmitter, TransmitterColorPair>();
 
     public Color GetTransmitterColor(Transmitter trans)
     {
         TryInit();
         TransmitterColorPair pair = null;
-        if (_transmitter.TryGetValue(trans, out pair))
+        if (_pairsByTransmitter.TryGetValue(trans, out pair))
             return pair.Color;
         // Transmitters without an entry fall back to cyan.
         return Color.cyan;
@@ -37,9 +37,9 @@ public class ColorsViewConfig : MonoBehaviour
     /// </summary>
     private void TryInit()
     {
-        if (_transmitter.Count != 0)
+        if (_pairsByTransmitter.Count != 0)
             return;
         foreach (var item in TransmitterColors)
-            _transmitter.TryAdd(item.Transmitter, item);
+            _pairsByTransmitter.TryAdd(item.Transmitter, item);
     }
 }

@@ -45,13 +45,13 @@ public class DestinySelectionView: BasicView
     /// Both ends are inclusive: 1..8 looks up "destinty01" to "destinty08"; missing names are
     /// skipped, so the list may be shorter.
     /// </summary>
-    private List<GameObject> Get3DButtons(int @from, int to)
+    private List<GameObject> Get3DButtons(int from, int to)
     {
         var result = new List<GameObject>();
         for (int i = from; i <= to; i++)
         {
-            var obj = Scene.FindByName("destinty0" + i);
-            if (obj != null) result.Add(obj);
+            var cube = Scene.FindByName("destinty0" + i);
+            if (cube != null) result.Add(cube);
         }
 
         return result;
@@ -72,9 +72,9 @@ public class DestinySelectionView: BasicView
             
             // There must be at least as many cubes found as visible fates, or this indexing
             // throws.
-            var t = cubes[i];
+            var cube = cubes[i];
             
-            var btn = Scene.GetOrCreate<DestinyButtonView>(t);
+            var btn = Scene.GetOrCreate<DestinyButtonView>(cube);
             btn.Init(destinyData);
             btn.OnSelected.AddListener(OnDestinyClicked);
             i++;
