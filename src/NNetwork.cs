@@ -13,7 +13,7 @@ public class NNetwork : MonoBehaviour {
     public NNeuron Result;
     public float Freq = 2f;
     
-    float _freq = 0;
+    float _timer = 0;
 
     public void SetStartValues () {
         foreach (NNeuron s in Start) {
@@ -28,11 +28,11 @@ public class NNetwork : MonoBehaviour {
     }
 
     void Update () {
-        _freq += Time.deltaTime;
+        _timer += Time.deltaTime;
 
         // Sums the previous pulse before resetting the start neurons, so each displayed result
         // belongs to the last cycle.
-        if( _freq > Freq ){
+        if( _timer > Freq ){
             float serotonin = 0;
             float dopamine = 0;
             float noradrenaline = 0;
@@ -52,7 +52,7 @@ public class NNetwork : MonoBehaviour {
             }
 
             GameObject.Find ("Result").GetComponent<Text>().text = string.Format ("result S={0} D={1} N={2}", serotonin, dopamine, noradrenaline);
-            _freq = 0;
+            _timer = 0;
             
             SetStartValues();
             

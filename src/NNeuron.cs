@@ -139,7 +139,7 @@ public class NNeuron : MonoBehaviour
 
         foreach (var outN in Output)
         {
-            var go = (GameObject)Instantiate(GameObject.Find("mediator"));
+            var go = Instantiate(GameObject.Find("mediator"));
             var m = Scene.Create<Mediator>(go);
             m.dest = outN;
             var tr = go.GetComponentInChildren<TrailRenderer>();

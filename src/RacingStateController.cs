@@ -90,8 +90,7 @@ public class RacingStateController : StateController {
         var isCutScene = IsCutScene();
         Texture2D cutScene = null;
         if (isCutScene) {
-            var stage = _model.Stage;
-            cutScene = View.GetMetaEventStartImage(stage.Event.Data);
+            cutScene = View.GetMetaEventStartImage(_model.Stage.Event.Data);
         }
 
         RacingController.Generate(RacingController.RacingConfigA.SegmentCount, isCutScene, cutScene);

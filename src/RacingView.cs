@@ -241,16 +241,16 @@ public class RacingView : BasicView
 
         // Left panel gets the non-hard emotion and right panel the hard one, whichever order
         // Emotions holds them in.
-        EmotionData ed1 = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[0]];
-        EmotionData ed2 = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[1]];
+        EmotionData leftData = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[0]];
+        EmotionData rightData = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[1]];
         if (ActiveComponent._model.Racing.Emotions[0] == ActiveComponent._model.Racing.HardEmotion)
         {
-            ed1 = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[1]];
-            ed2 = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[0]];
+            leftData = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[1]];
+            rightData = ActiveComponent._staticData.EmotionsByType[ActiveComponent._model.Racing.Emotions[0]];
         }
 
-        _emotionLeft.Redraw(ed1.Emotion);
-        _emotionRight.Redraw(ed2.Emotion);
+        _emotionLeft.Redraw(leftData.Emotion);
+        _emotionRight.Redraw(rightData.Emotion);
     }
 
     public void DrawStartPoint()
