@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Collections;
 using Unity.Components.Scene;
 
-namespace NNReal
+namespace NNRealText
 {
     /// <summary>
-    /// Feed-forward network trained by backpropagation on numeric samples. Visual switches on
-    /// animated trails per connection.
+    /// Same network, trained on sliding windows of InputString to predict the letter that follows
+    /// each window.
     /// </summary>
-    public class NeuralNetworkReal : MonoBehaviour
+    public class NeuralNetworkRealText : MonoBehaviour
     {
         public List<int> Layers = new List<int>();
         public Vector2 Offsets = new Vector2(20f, 10f);
@@ -24,7 +24,6 @@ namespace NNReal
                 var list = new List<Neuron>();
                 _neurons.Add(list);
                 int size = Layers[i];
-				// Every layer except the last gets one extra node at index 0 that acts as a bias.
 				if (i!=Layers.Count-1)
 				{
 					size++;
@@ -34,7 +33,6 @@ namespace NNReal
                     var n = CreateNeuron(i, j, size);
 					if (i!=Layers.Count-1 && j==0)
 					{
-						// With no inputs, this node reads its PersistentValue, so always 1.
 						n.PersistentValue = 1;
 					}
                     list.Add(n);
@@ -43,13 +41,12 @@ namespace NNReal
 
             for (int i = 0; i < _neurons.Count - 1; i++)
             {
-                var list1 = _neurons[i];
-                var list2 = _neurons[i+1];
-                foreach (var n1 in list1)
+                var layer = _neurons[i];
+                var nextLayer = _neurons[i+1];
+                foreach (var n1 in layer)
                 {
-                    foreach (var n2 in list2)
+                    foreach (var n2 in nextLayer)
                     {
-						// Bias nodes get no incoming links or weights.
 						if (n2.PersistentValue != 1)
 						{
 							n1.Output.Add(n2);
@@ -58,11 +55,9 @@ namespace NNReal
                     }
                 }
 
-                // Decision ends up as the last node of the final layer; only that node is read and
-                // trained.
                 if (i+1 == _neurons.Count-1)
                 {
-                    foreach (var n in list2)
+                    foreach (var n in nextLayer)
                     {
                         Decision = n;
                     }
@@ -72,11 +67,17 @@ namespace NNReal
 
         Neuron Decision;
 
+
         public Vector2 Weights;
         public float Alpha;
         public float EnoughError;
         public int Epochs;
         public bool Visual;
+
+        public string InputString = "test";
+		public string TestString = "test";
+
+        string text = "s";
 
         float GetRandom(Vector2 v)
         {
@@ -85,33 +86,23 @@ namespace NNReal
 
         Neuron CreateNeuron(int i, int j, int size)
         {
-            var go = (GameObject)Instantiate(GameObject.Find("neuron"));
+            // Nodes are plain spheres here, but Push still looks up the "mediator" object by name.
+            var go = GameObject.CreatePrimitive(PrimitiveType.Sphere);
             var n = Scene.Create<Neuron>(go);
-            // x steps by layer with up to ±15% jitter; y starts at size*Offsets.y/2 and steps
-            // down, e.g. size 3 and Offsets.y 10 give 15, 5, -5.
             go.transform.position = new Vector3(Offsets.x * i + (Random.value-0.5f)*0.3f*Offsets.x, size*Offsets.y/2 - Offsets.y * j);
             go.name = string.Format("n_{0}_{1}", i, j);
 			return n;
         }
 
-        [System.Serializable]
-        public class Sample
+        void SetStartValues(float[] data)
         {
-            public float[] Values;
-            public float[] Results;
-        }
-
-        public List<Sample> TrainSamples;
-        public List<Sample> TestSamples;
-
-        void SetStartValues(Sample data)
-        {
-            // Writes into every layer-0 node, including the bias slot at index 0, so Values needs
-            // at least Layers[0]+1 entries.
-            for (int i = 0; i < _neurons[0].Count; i++)
+            // Index 0 stays the bias; node i gets data[i-1], so data needs Layers[0] entries.
+            for (int i = 1; i < _neurons[0].Count; i++)
             {
                 var n = _neurons[0][i];
-                n.PersistentValue = data.Values[i];
+				// Letter codes from GetCharNumber are never 0 for a–z, so these nodes always read
+				// as persistent.
+				n.PersistentValue = data[i-1];
                 n.UpdateValue(0);
             }
         }
@@ -131,7 +122,7 @@ namespace NNReal
             }
         }
 
-        IEnumerator Predict(Sample data, bool verbose = false)
+        IEnumerator Predict(float[] data)
         {
             SetStartValues(data);
 
@@ -139,8 +130,7 @@ namespace NNReal
             {
                 var l = _neurons[i];
                 var lNext = _neurons[i + 1];
-				// Sums must be reset before pushing, because OnReceiveInput adds to the current
-				// sum.
+				// Reset sums before pushing, since inputs accumulate.
 				foreach (var nNext in lNext)
 				{
 					nNext.StartReceive();
@@ -149,16 +139,14 @@ namespace NNReal
                 {
 					
                     var n = l[j];
-                    // Only the last node's push is awaited; the others run alongside it with the
-                    // same 0.5 s delay.
+                    // Only the last push is awaited; all pushes in a layer share the same short
+                    // delay.
                     if (Visual && j == l.Count - 1)
 					{
 						yield return StartCoroutine(n.Push(Visual));
 					}
 					else
 					{
-						// Without Visual, Push never yields, so it finishes before StartCoroutine
-						// returns.
 						StartCoroutine(n.Push(Visual));
 					}
                 }
@@ -167,30 +155,42 @@ namespace NNReal
 					nNext.EndReceive();
 				}
             }
-
-            //read result
-            float y = Decision.GetAValue();
-			float t = data.Results[0];
-            float absEr = t - y;
-
-            if (verbose)
-                Log.Warning("result Input={0}/{1} a={2} target={3} error={4}", data.Values[1], data.Values[2], Decision.GetAValue(), t, absEr);
         }
 
-        bool Learn(Sample data)
+		void PrintResult(float[] data, float t, bool knownTarget=true)
+		{
+			float y = Decision.GetAValue();
+			float absEr = t - y;
+			
+			// Placeholder {3} is the target and {2} the prediction, so the line reads input,
+			// target, then prediction.
+			Log.Warning("result CHAR Input='{0}{1}'_'{3}'('{2}') error={4}", 
+			            GetCharFromNumber(data[0]), 
+			            GetCharFromNumber(data[1]), 
+			            GetCharFromNumber(Decision.GetAValue()),
+			            knownTarget?GetCharFromNumber(t):'?',
+			            absEr);
+
+			Log.Warning("result FLOAT Input='{0}{1}'_'{3}'('{2}') error={4}", 
+			            data[0], 
+			            data[1], 
+			            Decision.GetAValue(),
+			            knownTarget?t.ToString():"?",
+			            absEr);
+		}
+
+        bool Learn(float t)
         {
             float yd = Decision.GetAValue();
 
-            float yt = data.Results[0];
+            float yt = t;
             float absEr = yt - yd;
 
-            // Output delta is error × sigmoid slope, e.g. target 1 and sum 1: output 0.73, error
-            // 0.27, delta ≈ 0.27 × 0.197 ≈ 0.053.
+            // Output delta is error × sigmoid slope at the output sum.
             float d = absEr * Neuron.SigmD1(Decision.GetSumValue());
             Decision.Error = d;
 
-            // Within tolerance, the sample counts as learned and no weight changes. Error is still
-            // stored.
+            // Within tolerance, no weights change, but Error is still set.
             if (Mathf.Abs(absEr) <= EnoughError)
                 return true;
 
@@ -206,7 +206,7 @@ namespace NNReal
             for (int li = _neurons.Count - 2; li > 0; li--)
             {
                 var l = _neurons[li];
-                // The output weights read below were already changed above.
+                // Uses output weights already changed above.
                 foreach (var n in l)
                 {
                     float er = 0;
@@ -230,55 +230,105 @@ namespace NNReal
             return false;
         }
 
+		/// <summary>
+		/// Converts count letters starting at startIndex; s must hold startIndex + count
+		/// characters.
+		/// </summary>
+		float[] GetInput(string s, int startIndex, int count)
+		{
+			var arr = new float[count];
+			for (int i = 0; i < count; i++)
+			{
+				arr[i] = GetCharNumber(s[startIndex + i]);
+			}
+			return arr;
+		}
+
+		/// <summary>
+		/// The target is the letter right after the window.
+		/// </summary>
+		float GetResult(string s, int startIndex, int count)
+		{
+			return GetCharNumber(s[startIndex + count]);
+		}
+
+		int GetInputSize()
+		{
+			// Minus one for the bias node.
+			return _neurons[0].Count - 1;
+		}
+
         IEnumerator FullCycle()
         {
-            // Weights are re-randomized every time a cycle starts.
             SetRandomW();
 
+			int inputSize = GetInputSize();
+			// E.g. "test" with input size 2 gives two windows: "te" → 's' and "es" → 't'.
+			float steps = InputString.Length - inputSize;
+			
             Log.Debug("training");
             int ep = 0;
             int trained = 0;
             while (ep < Epochs)
             {
+                float sumEr = 0;
                 trained = 0;
-                for (int i = 0; i < TrainSamples.Count; i++)
-                {
-                    var d = TrainSamples[i];
 
-                    yield return StartCoroutine(Predict(d));
+				for (int i = 0; i < steps; i++)
+				{
+					float[] input = GetInput(InputString, i, inputSize);
+					float target = GetResult(InputString, i, inputSize);
 
-                    bool good = Learn(d);
+                    yield return StartCoroutine(Predict(input));
+                    bool good = Learn(target);
+                    // Sums the absolute output delta, not the raw error.
+                    sumEr += Mathf.Abs(Decision.Error);
+
                     if (good)
                         trained++;
-                }
-                Log.Debug("epoch {0} {1}/{2}", ep, trained, TrainSamples.Count);
+				}
+
+                Log.Debug("epoch {0} {1}/{2} er={3}", ep, trained, steps, sumEr);
 
                 ep++;
-                // Stops early once every sample in one epoch is within EnoughError.
-                if (trained == TrainSamples.Count)
+                // Stops early when every window is within EnoughError.
+                if (trained == steps)
                     break;
             }
             yield return StartCoroutine(Test());
         }
 
-        IEnumerator Test()
+		IEnumerator Test()
         {
             Log.Debug("testing");
 
             Log.Debug("test samples");
-            foreach (var d in TestSamples)
-            {
-                yield return StartCoroutine(Predict(d, true));
-            }
-            Log.Debug("trained samples");
-            foreach (var d in TrainSamples)
-            {
-                yield return StartCoroutine(Predict(d, true));
-            }
+			int inputSize = GetInputSize();
+			
+			// Seeds with the first inputSize letters; TestString must be at least that long, or
+			// Substring throws.
+			string ns = TestString.Substring(0, inputSize);
+			int tl = TestString.Length - inputSize;
+			for (int i = 0; i < tl; i++)
+			{
+				// Windows are read from ns, so after the first step the inputs include the
+				// network's own predicted letters.
+				float[] input = GetInput(ns, i, inputSize);
+				
+				yield return StartCoroutine(Predict(input));
+				
+				// The expected letter comes from TestString and is used only for the log.
+				PrintResult(input, GetResult(TestString, i, inputSize));
+
+				var c = GetCharFromNumber(Decision.GetAValue());
+				// The predicted letter extends the sequence used by the next window.
+				ns += c;
+				Log.Debug(ns);
+			
+			}
             Log.Debug("done");
         }
 
-        string text = "s";
         void OnGUI()
         {
             if (GUILayout.Button("Start"))
@@ -291,6 +341,30 @@ namespace NNReal
                 StartCoroutine(Test());
             }
         }
+
+
+        /// <summary>
+        /// 'a' maps to 1/26 and 'z' to 1; characters outside a–z fall outside (0, 1].
+        /// </summary>
+        float GetCharNumber(char c)
+        {
+            int ci = c - 'a' + 1;
+            return ci / 26f;
+        }
+
+        /// <summary>
+        /// Inverse of GetCharNumber: 0.5 × 26 + 96 = 109, i.e. 'm'. Sigmoid output in (0, 1) maps
+        /// to codes 96–122.
+        /// </summary>
+        char GetCharFromNumber(float v)
+        {
+            int ci = Mathf.RoundToInt(v * 26 + ('a' - 1));
+            return (char)ci;
+        }
+
+		void Update()
+		{
+		}
     }
 
     public class Mediator : MonoBehaviour
@@ -308,19 +382,12 @@ namespace NNReal
 
         public float PersistentValue;
 
-        /// <summary>
-        /// Logistic function with slope b = 1; Sigm(0) = 0.5.
-        /// </summary>
         public static float Sigm(float x)
         {
             float b = 1;
-            float v = 1 / (1 + Mathf.Exp(-1 * b * x));
-            return v;
+            return 1 / (1 + Mathf.Exp(-1 * b * x));
         }
         
-        /// <summary>
-        /// Derivative s(1-s), largest at x = 0, where it is 0.25.
-        /// </summary>
         public static float SigmD1(float x)
         {
             float b = 1;
@@ -332,7 +399,6 @@ namespace NNReal
         public void OnReceiveInput(Neuron n)
         {
             float w = InputWeights[n].W;
-            // Adds to the running sum; relies on StartReceive having cleared it.
             UpdateValue(GetSumValue() + n.GetAValue() * w);
         }
 
@@ -353,8 +419,7 @@ namespace NNReal
 
         public float GetSumValue()
         {
-            // A node with no inputs (a bias or an input node) reads its PersistentValue, 0 included.
-            if (InputWeights.Count == 0)
+            if (PersistentValue != 0)
             {
                 return PersistentValue;
             }
@@ -364,7 +429,7 @@ namespace NNReal
 
         public float GetAValue()
         {
-            if (InputWeights.Count == 0)
+            if (PersistentValue != 0)
             {
                 return PersistentValue;
             }
@@ -372,13 +437,8 @@ namespace NNReal
             return Sigm(GetSumValue());
         }
 
-        float _currentError;
         void OnDrawGizmos()
         {
-            // Radius eases toward Error at 10 units per second, drawn at Error × 1000.
-            _currentError = Mathf.MoveTowards(_currentError, Error, Time.deltaTime * 10);
-            Gizmos.DrawWireSphere(transform.position, _currentError * 1000);
-
             foreach (var n1 in Output)
             {
                 var w = n1.InputWeights[this].W;
@@ -405,53 +465,33 @@ namespace NNReal
 				else
 				{
 					var prefab = GameObject.Find("mediator");
-					var go = (GameObject)Instantiate(prefab);
+					var go = Instantiate(prefab);
 					go.name = string.Format("{0} -> {1}", name, outN.name);
 					float w = outN.InputWeights[this].W;
-					// Trail width factor is (w + 1.5) × 5, e.g. w = 0.5 gives 10× and w = -1.5
-					// gives zero width.
+					// Trail width factor is (w + 1.5) × 10.
 					w += 1.5f;
-	                w *= 5;
+	                w *= 10;
 					var tr = go.GetComponentInChildren<TrailRenderer>();
 					tr.startWidth = tr.startWidth * w;
 					tr.endWidth = tr.startWidth;
 					var m = Scene.Create<Mediator>(go);
 					m.dest = outN;
 					go.transform.position = transform.position;
-					StartCoroutine(go.transform.MoveTransform(outN.transform.position, 0.5f, 0, true, OnTargetReached));
+					// The 0.05 s flight matches the 0.051 s wait below.
+					StartCoroutine(go.transform.MoveTransform(outN.transform.position, 0.05f, 0, false, OnTargetReached));
 				}
             }
 			if (visual)
 			{
-				yield return new WaitForSeconds(0.5f);
+				yield return new WaitForSeconds(0.051f);
 			}
 		}
 
-
-		/// <summary>
-		/// Runs when a trail arrives and delivers this node's signal to the Mediator's destination;
-		/// the moved object must carry a Mediator.
-		/// </summary>
 		void OnTargetReached(Transform t)
 		{
 			var dest = t.gameObject.GetComponent<Mediator>().dest;
 			dest.OnReceiveInput(this);
 		}
-
-
-        void OnGUI()
-        {
-            foreach (var kvp in InputWeights)
-            {
-                var inputNeuron = kvp.Key;
-                var weight = kvp.Value;
-
-                var worldPos = (inputNeuron.transform.position + transform.position)/2;
-                var screenPos = Camera.main.WorldToScreenPoint(worldPos);
-                screenPos.y = Screen.height - screenPos.y;
-                GUI.Label(new Rect(screenPos, Vector2.one*30), weight.W.ToString("0.00"));
-            }
-        }
     }
 
     public class Weight
