@@ -98,7 +98,7 @@ public class SceneBindContainer
 
         Type type = o.GetType();
 
-        var objasList = new List<UnityEngine.Object>();
+        var boundObjects = new List<UnityEngine.Object>();
         //Iterate all fields
         FieldInfo[] fi = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
         foreach (FieldInfo info in fi)
@@ -149,7 +149,7 @@ public class SceneBindContainer
                 UnityEngine.Object unityO = info.GetValue(o) as UnityEngine.Object;
                 if (unityO != null)
                 {
-                    objasList.Add(unityO);
+                    boundObjects.Add(unityO);
                 }
                 else
                 {
@@ -157,6 +157,6 @@ public class SceneBindContainer
                 }
             }
         }
-        return objasList;
+        return boundObjects;
     }
 }

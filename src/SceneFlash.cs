@@ -97,13 +97,13 @@ public class SceneFlash : MonoBehaviour {
             return;
 
         Once(a, b);
-        var last1 = Last();
-        last1.Wait = waitSec;
+        var forward = Last();
+        forward.Wait = waitSec;
         Once(b, a);
-        var last2 = Last();
+        var back = Last();
         // The return starts where the forward fade stopped. Lerp(a,b,0.6) equals Lerp(b,a,0.4), so
         // no colour jump occurs.
-        last2.Weight = 1.0f - last1.LMax;
+        back.Weight = 1.0f - forward.LMax;
     }
 
     public void BackAndForth(int to, float waitSec) {

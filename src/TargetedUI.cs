@@ -12,9 +12,9 @@ public class
   TargetedUI : ActiveComponent
 {
     public WeakEvent<TargetedUI> OnActivated = new WeakEvent<TargetedUI>();
-    public WeakEvent OnActivated2 = new WeakEvent();
+    public WeakEvent OnActivatedNoSender = new WeakEvent();
 
-    AimTarget _aimAimTarget;
+    AimTarget _aimTarget;
     Selectable _element;
     Button _button;
 
@@ -26,7 +26,7 @@ public class
 
     void Start()
     {
-        // Start and OnInit may both run. TryToFindComponents checks _aimAimTarget, so listeners
+        // Start and OnInit may both run. TryToFindComponents checks _aimTarget, so listeners
         // are added only once.
         TryToFindComponents();
     }
@@ -39,7 +39,7 @@ public class
 
     void TryToFindComponents()
     {
-        if (_aimAimTarget == null)
+        if (_aimTarget == null)
         {
             FindComponents();
         }
@@ -48,13 +48,13 @@ public class
     void FindComponents()
     {
         _element = GetComponent<Selectable>();
-        _aimAimTarget = global::Unity.Components.Scene.Scene.GetOrCreate<AimTarget>(this.gameObject);
-        _aimAimTarget.TryToInit();
+        _aimTarget = global::Unity.Components.Scene.Scene.GetOrCreate<AimTarget>(this.gameObject);
+        _aimTarget.TryToInit();
 
-        _aimAimTarget.ActivationStarted.AddListener(OnActivationStarted);
-        _aimAimTarget.ActivationUpdated.AddListener(OnProgressUpdated);
-        _aimAimTarget.ActivationCompleted.AddListener(OnTargetActivated);
-        _aimAimTarget.ActivationInterrupted.AddListener(OnActivationInterrupted);
+        _aimTarget.ActivationStarted.AddListener(OnActivationStarted);
+        _aimTarget.ActivationUpdated.AddListener(OnProgressUpdated);
+        _aimTarget.ActivationCompleted.AddListener(OnTargetActivated);
+        _aimTarget.ActivationInterrupted.AddListener(OnActivationInterrupted);
 
         // One PointerEventData is reused for every synthetic event, bound to the EventSystem
         // current at setup.
@@ -63,7 +63,7 @@ public class
         _button = GetComponent<Button>();
         if (_button != null)
         {
-            // A normal click also raises OnActivated and OnActivated2.
+            // A normal click also raises OnActivated and OnActivatedNoSender.
             _button.onClick.AddListener(OnButtonClicked);
         }
 
@@ -73,7 +73,7 @@ public class
     void OnButtonClicked()
     {
         OnActivated.Invoke(this);
-        OnActivated2.Invoke();
+        OnActivatedNoSender.Invoke();
     }
 
     void OnDestroy()
@@ -81,7 +81,7 @@ public class
     {
         TryToUnsubscribe();
         // Also destroys the AimTarget component, even one that GetOrCreate found already present.
-        Destroy(_aimAimTarget);
+        Destroy(_aimTarget);
     }
 
     void TryToUnsubscribe()
@@ -94,7 +94,7 @@ public class
             }
 
             // A disabled target is skipped by AimWatcher, and its OnEnter and OnExit return early.
-            this._aimAimTarget.enabled = false;
+            this._aimTarget.enabled = false;
             _subscribed = false;
         }
     }
@@ -102,13 +102,13 @@ public class
     void UpdateTarget()
     {
         // The target is only toggled when its state differs from _isActive.
-        if (!_isActive && _aimAimTarget.enabled)
+        if (!_isActive && _aimTarget.enabled)
         {
-            _aimAimTarget.Disable();
+            _aimTarget.Disable();
         }
-        else if (_isActive && !_aimAimTarget.enabled)
+        else if (_isActive && !_aimTarget.enabled)
         {
-            _aimAimTarget.Enable();
+            _aimTarget.Enable();
         }
     }
 
@@ -169,7 +169,7 @@ public class
 
     public AimTarget AimTarget
     {
-        get { return _aimAimTarget; }
+        get { return _aimTarget; }
     }
 
     public void SwitchUI(bool enabled)

@@ -38,22 +38,22 @@ namespace GraphTest
 			// Load returns null for a missing resource, so reading text throws and nothing is
 			// built.
 			var text = Resources.Load<TextAsset>("Connections/" + name).text;
-			var dc = JsonConvert.DeserializeObject<Graph>(text, GlobalSettings.SerializerSettings);
-			Log.Debug("nodes on {0} found {1}", name, dc.Nodes.Count);
-			HashSet<String> sns = new HashSet<string>();
+			var graph = JsonConvert.DeserializeObject<Graph>(text, GlobalSettings.SerializerSettings);
+			Log.Debug("nodes on {0} found {1}", name, graph.Nodes.Count);
+			HashSet<String> activatorNames = new HashSet<string>();
 			// Both the single field and the array mark activators; the set drops duplicates.
-			sns.Add(NodeActivator);
+			activatorNames.Add(NodeActivator);
 			foreach (var nodeActivator in NodeActivators) {
-				sns.Add(nodeActivator);
+				activatorNames.Add(nodeActivator);
 			}
-			foreach (var n in dc.Nodes)
+			foreach (var n in graph.Nodes)
 			{
 				// Scene objects are looked up by the node names in the data, so those names must
 				// match GameObjects in the scene.
 				var go = GameObject.Find(n.Node);
 				var node = Scene.GetOrCreate<Node>(go);
 				node.OneNeuronTime = OneNeuronTime;
-				if ( sns.Contains(n.Node)) {
+				if ( activatorNames.Contains(n.Node)) {
 					var na = Scene.GetOrCreate<NodeActivator>(go);
 					na.StartTimeout = ActivatorStartTimeout;
 				}

@@ -52,8 +52,7 @@ namespace Unity.Components.UI
 
         Item CreateItem(Vector3 worldPos, Transform uiObject)
         {
-            Item i = new Item() {  WorldPosition = worldPos, UIElement = uiObject};
-            return i;
+            return new Item() {  WorldPosition = worldPos, UIElement = uiObject};
         }
 
         public void AddOnLookPoint(Transform worldObject, Transform uiObject)
