@@ -143,7 +143,7 @@ public class FoundationTests
 		Assert.False(broken.EventsByDestinies.ContainsKey("nowhere"));
 		Assert.Contains("family1", broken.EventsByDestinies[broken.Events[0].RollDestinies[1]]);
 		Assert.Equal(data.StagesById.Keys, broken.StagesById.Keys);
-		Assert.Equal(data.RacingConfigs2ById.Keys, broken.RacingConfigs2ById.Keys);
+		Assert.Equal(data.RacingConfigsById.Keys, broken.RacingConfigsById.Keys);
 		Assert.Equal("dlg_Enter1", broken.GetAssistantAction(AssistantEvent.Enter).StartId);
 	}
 }

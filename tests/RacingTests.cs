@@ -335,7 +335,7 @@ public class RacingTests
 		{
 			foreach (var id in new[] { "Medium2_start", "Medium2_end" })
 			{
-				var c = Play.Data.RacingConfigs2ById[id];
+				var c = Play.Data.RacingConfigsById[id];
 				c.NumS = id.EndsWith("end") ? 12 : 0;
 				c.NumD = c.NumN = c.NumDroppers = c.NumChains = c.NumFunky = c.NumGrelkas = 0;
 			}
@@ -357,7 +357,7 @@ public class RacingTests
 		{
 			foreach (var id in new[] { "Medium2_start", "Medium2_end" })
 			{
-				var c = Play.Data.RacingConfigs2ById[id];
+				var c = Play.Data.RacingConfigsById[id];
 				c.NumS = c.NumD = c.NumN = 4;
 				c.NumChains = 20;
 			}

@@ -537,16 +537,16 @@ namespace App.Controllers
 			string id0 = string.Format ("{0}{1}_start", complexityId, stageId);
 			string id1 = string.Format ("{0}{1}_end", complexityId, stageId);
 
-			if (!_staticData.RacingConfigs2ById.ContainsKey (id0)) {
+			if (!_staticData.RacingConfigsById.ContainsKey (id0)) {
 				Log.Error ("no racing config data found for id={0}", id0);
 			}
 
-			if (!_staticData.RacingConfigs2ById.ContainsKey (id1)) {
+			if (!_staticData.RacingConfigsById.ContainsKey (id1)) {
 				Log.Error ("no racing config data found for id={0}", id1);
 			}
 			
-			racingConfigs [0] = _staticData.RacingConfigs2ById [id0];
-			racingConfigs [1] = _staticData.RacingConfigs2ById [id1];
+			racingConfigs [0] = _staticData.RacingConfigsById [id0];
+			racingConfigs [1] = _staticData.RacingConfigsById [id1];
 			
 			return racingConfigs;
 		}

@@ -30,7 +30,7 @@ namespace App.Data
 		public Dictionary<string, StageData> StagesById = new Dictionary<string, StageData>();
 		public Dictionary<string, MetaEventData> EventsById = new Dictionary<string, MetaEventData>();
 		public Dictionary<string, DestinyData> DestiniesById = new Dictionary<string, DestinyData>();
-		public Dictionary<string, RacingConfig> RacingConfigs2ById = new Dictionary<string, RacingConfig>();
+		public Dictionary<string, RacingConfig> RacingConfigsById = new Dictionary<string, RacingConfig>();
 		public List<RacingConfig> SpecialRacingConfigs = new List<RacingConfig>();
 		public Dictionary<Emotion, EmotionData> EmotionsByType = new Dictionary<Emotion, EmotionData>();
 		public List<string> StartDestinies = new List<string>();
@@ -94,7 +94,7 @@ namespace App.Data
 			{
 				// Duplicate ids keep the first config, but every config whose id contains
 				// "Special" (case-sensitive) goes into SpecialRacingConfigs, duplicates included.
-				RacingConfigs2ById.TryAdd(r.Id, r);
+				RacingConfigsById.TryAdd(r.Id, r);
 				if (r.Id.Contains("Special"))
 				{
 					SpecialRacingConfigs.Add(r);
